@@ -1,0 +1,41 @@
+namespace Garlario.CID.Base.Communication.Port.Ethernet
+{
+    using System.Net;
+    using System.Net.Sockets;
+
+    /// <summary>
+    ///     The wrapper class for <see cref="UdpClient" />.
+    /// </summary>
+    public class UdpClientWrapper : IUdpClient
+    {
+        /// <summary>
+        ///     The udp client.
+        /// </summary>
+        private readonly UdpClient _udpClient;
+
+        /// <summary>
+        ///     Initializes a new instance of the <see cref="UdpClientWrapper" /> class.
+        /// </summary>
+        /// <param name="udpClient">The udp client.</param>
+        public UdpClientWrapper(UdpClient udpClient)
+        {
+            this._udpClient = udpClient;
+        }
+
+        /// <summary>
+        ///     This method receives data from an endpoint.
+        /// </summary>
+        /// <param name="remoteEP">
+        ///     The remote end point from which data were sent.
+        /// </param>
+        /// <returns>
+        ///     A <see cref="byte" /> array which containts received message.
+        /// </returns>
+        public virtual byte[] Receive(IPEndPoint remoteEP)
+        {
+            // remoteEP is passed by value, so the sender address that UdpClient writes back
+            // through ref is lost to the caller. The call blocks until a datagram arrives.
+            return this._udpClient.Receive(ref remoteEP);
+        }
+    }
+}

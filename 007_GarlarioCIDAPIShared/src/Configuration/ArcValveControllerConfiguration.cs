@@ -1,0 +1,44 @@
+namespace Garlario.CID.API.Shared.Configuration
+{
+    using System;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Linq;
+    using System.Xml.Serialization;
+
+    /// <summary>
+    /// Valve controller settings, holding one entry per channel.
+    /// </summary>
+    [Serializable]
+    public class ArcValveControllerConfiguration : IMappedConfiguration
+    {
+        public ArcValveControllerConfiguration()
+        {
+        }
+
+        [ReadOnly(true)]
+        [Category("Any Category")]
+        [Description("The mapped id suffix")]
+        public AvailableID IdSuffix { get; set; }
+
+        [XmlIgnore]
+        public AvailableID CanIdentifier { get; set; }
+
+        [XmlAttribute]
+        public string ParameterVersion { get; set; }
+
+        [XmlArray]
+        public List<ArcChannelConfiguration> Channels { get; set; }
+
+        /// <summary>
+        /// The copy gets its own channel list, with each channel cloned as well. Channels must not
+        /// be null, or Select throws.
+        /// </summary>
+        public object Clone()
+        {
+            var e = (ArcValveControllerConfiguration)MemberwiseClone();
+            e.Channels = Channels.Select(c => c.Clone()).Cast<ArcChannelConfiguration>().ToList();
+            return e;
+        }
+    }
+}

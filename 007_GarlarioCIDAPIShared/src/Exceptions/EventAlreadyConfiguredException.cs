@@ -1,0 +1,12 @@
+namespace Garlario.CID.API.Shared.Exceptions
+{
+  /// <summary>
+  /// Raised for a firmware error code; all five values pass unchanged to ErrorCodeBaseException.
+  /// </summary>
+  public class EventAlreadyConfiguredException : ErrorCodeBaseException
+  {
+    public EventAlreadyConfiguredException(InstrumentId instrumentId, byte errorCode, int moduleId, byte functionId, string command) : base(instrumentId, errorCode, moduleId, functionId, command)
+    {
+    }
+  }
+}

@@ -1,0 +1,7 @@
+namespace Garlario.IoTClient.Core.Configuration.Services
+{
+    public interface ISystemWebProxyProvider
+    {
+        ProxySettings GetSystemWebProxy();
+    }
+}

@@ -1,0 +1,12 @@
+namespace Garlario.IoTClient.ReportingModule.Contracts
+{
+    /// <summary>
+    /// High is 0, so it is the default, and an ascending numeric sort puts High first.
+    /// </summary>
+    public enum Priority
+    {
+        High,
+        Medium,
+        Low
+    }
+}

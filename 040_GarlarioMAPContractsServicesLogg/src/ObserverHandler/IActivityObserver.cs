@@ -1,0 +1,10 @@
+namespace Garlario.MAP.Contracts.Services.Logging.ObserverHandler
+{
+    /// <summary>
+    /// Receives activity notifications.
+    /// </summary>
+    public interface IActivityObserver
+    {
+        void Notify(ActivityNotificationData data);
+    }
+}
