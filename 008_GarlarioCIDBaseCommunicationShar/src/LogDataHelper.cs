@@ -11,7 +11,7 @@ namespace Garlario.CID.Base.Communication.Shared
     /// </summary>
     public static class LogDataHelper
     {
-        public static void ToBinaryLogData(IDataBuilder dataBuilder, string key, byte[] value)
+        public static void ToBinaryLogData(this IDataBuilder dataBuilder, string key, byte[] value)
         {
             var sbString = new StringBuilder();
             var sbHex = new StringBuilder();
