@@ -1,7 +1,8 @@
 namespace Garlario.IoTClient.ReportingModule.Contracts
 {
     /// <summary>
-    /// Members take implicit values 0 to 8 in order, so inserting one shifts every later value.
+    /// Members take implicit values 0 to 16 in order, so inserting one shifts every later value.
+    /// The name is sent to the cloud as text, so each member keeps its own value.
     /// </summary>
     public enum MessageType
     {
@@ -13,6 +14,14 @@ namespace Garlario.IoTClient.ReportingModule.Contracts
         File,
         PropertyUpdate,
         RemoteUpdate,
-        OneView
+        OneView,
+        Command,
+        Event,
+        HardwareInfo,
+        ProcessingModuleInstrumentPerformanceQualification,
+        Signal,
+        SoftwareInfo,
+        SystemConfiguration,
+        UpdateInstrumentConfiguration
     }
 }

@@ -4,6 +4,11 @@ namespace Garlario.IoTClient.ReportingModule.Contracts
 {
     public class ReportResult
     {
+        public ReportResult(Guid id, ReportingStatus status)
+            : this(id, status, string.Empty)
+        {
+        }
+
         /// <summary>
         /// There are no checks here, so Message can be null or empty.
         /// </summary>

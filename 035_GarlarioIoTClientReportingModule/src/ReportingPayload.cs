@@ -21,14 +21,14 @@ namespace Garlario.IoTClient.ReportingModule.Contracts
             [NotNull]
             string payloadType,
             [NotNull]
-            int payloadVersion)
+            int version)
         {
             PreCondition.AssertNotNull(payload, nameof(payload));
             PreCondition.AssertNotNull(payloadType, nameof(payloadType));
-            PreCondition.AssertNotNull(payloadVersion, nameof(payloadVersion));
+            PreCondition.AssertNotNull(version, nameof(version));
             Payload = payload;
             PayloadType = payloadType;
-            PayloadVersion = payloadVersion;
+            PayloadVersion = version;
         }
     }
 }

@@ -1,10 +1,11 @@
 namespace Garlario.IoTClient.Core.Contracts.FileUploader;
 
 /// <summary>
-/// Failed is zero, so a default-initialised Status reads as Failed.
+/// Failed is zero, so a default-initialised Status reads as Failed. Uploaded is another name of Success.
 /// </summary>
 public enum Status
 {
     Failed,
-    Success
+    Success,
+    Uploaded = Success
 }
