@@ -59,6 +59,11 @@ namespace Garlario.CID.API.Shared.Exceptions
       AlreadyOpen,
       SettingsNotApplied,
       NotOpened,
+      OpenFailed,
+      PortNotOpen,
+      InvalidArguments,
+      IoError,
+      PortIsClosedNoExceptionForIcp,
     }
   }
 }

@@ -40,7 +40,12 @@ namespace Garlario.CID.API.Shared.TimeService
 
         public ITimer CreateUiTimer(string name, TimeSpan interval, object timerId)
         {
+#if WINDOWS
             return new DispatcherTimerWrapper(interval, timerId);
+#else
+            // The UI timer is WPF: only the net10.0-windows build has it.
+            throw new PlatformNotSupportedException();
+#endif
         }
 
         public ISystemThreadingTimer CreateSystemThreadingTimer(string name, TimerCallback callback, object state,

@@ -1,0 +1,24 @@
+using System;
+
+namespace Garlario.CID.API.Shared
+{
+    /// <summary>
+    /// Failure reported by the instrument core, e.g. the exception attached to a CLLD detection result.
+    /// </summary>
+    public class CoreException : Exception
+    {
+        public CoreException()
+        {
+        }
+
+        public CoreException(string message)
+            : base(message)
+        {
+        }
+
+        public CoreException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
+}
