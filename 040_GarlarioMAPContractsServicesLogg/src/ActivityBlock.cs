@@ -101,7 +101,7 @@ namespace Garlario.MAP.Contracts.Services.Logging
 		/// <summary>Starts a nested activity in a block, triggered by the given parent activity.</summary>
 		/// <param name="parentId">Parent activity id.</param>
 		/// <param name="name">Activity name.</param>
-		protected ActivityBlock([NotNull] ActivityId parentId, [NotNull] string name) : this()
+		public ActivityBlock([NotNull] ActivityId parentId, [NotNull] string name) : this()
 		{
 			PreCondition.AssertNotNull(parentId, nameof(parentId));
 			PreCondition.AssertNotNull(name, nameof(name));

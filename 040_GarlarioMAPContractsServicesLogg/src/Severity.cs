@@ -10,6 +10,14 @@ namespace Garlario.MAP.Contracts.Services.Logging
         Info = 2,
         Warning = 4,
         Error = 8,
-        Critical = 16
+        Critical = 16,
+
+        // Other names that callers use, each with the value of the member it matches.
+        Trace = Debug,
+        Information = Info,
+        Informational = Info,
+        Notice = Info,
+        Audit = Info,
+        Warn = Warning
     }
 }
