@@ -1,3 +1,5 @@
+[assembly: Garlario.MAP.Contracts.Services.DependencyInjection.DependencyInjectionModule(typeof(Garlario.IoTClient.SoftwareSecurityModule.DI.DiModule))]
+
 namespace Garlario.IoTClient.SoftwareSecurityModule.DI
 {
     using Contracts;
