@@ -1,0 +1,37 @@
+// Stand-in for the IoT hub device SDK (Microsoft.Azure.Devices.Client): connection status types and handler delegates.
+namespace Microsoft.Azure.Devices.Client;
+
+public enum ConnectionStatus
+{
+    Disconnected,
+    Connected,
+    Disconnected_Retrying,
+    Disabled
+}
+
+public enum ConnectionStatusChangeReason
+{
+    Connection_Ok,
+    Communication_Error,
+    Client_Close
+}
+
+public enum TransportType
+{
+    Amqp,
+    Http1,
+    Amqp_WebSocket_Only,
+    Amqp_Tcp_Only,
+    Mqtt,
+    Mqtt_WebSocket_Only,
+    Mqtt_Tcp_Only
+}
+
+public interface ITransportSettings
+{
+    TransportType GetTransportType();
+}
+
+public delegate void ConnectionStatusChangesHandler(ConnectionStatus status, ConnectionStatusChangeReason reason);
+
+public delegate Task ReceiveMessageCallback(Message message, object userContext);
