@@ -71,9 +71,9 @@ public class ReportingGrpcService : CoreReporting.ReportingService.ReportingServ
                     message.PayloadVersion);
                 var reportingMessage = new ReportingMessage(
                     guid,
-                    message.MessageType,
-                    message.ContentType,
-                    message.Priority,
+                    (MessageType)message.MessageType,
+                    (ContentType)message.ContentType,
+                    (Priority)message.Priority,
                     message.Timestamp.ToDateTimeOffset(),
                     reportingPayload);
 
@@ -85,7 +85,7 @@ public class ReportingGrpcService : CoreReporting.ReportingService.ReportingServ
                     new CoreReporting.ReportingResult
                     {
                         Id = result.Id.ToString(),
-                        Status = result.Status
+                        Status = (CoreReporting.ReportingStatus)result.Status
                     });
             }
             catch (Exception ex)
