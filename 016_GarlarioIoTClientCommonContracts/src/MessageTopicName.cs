@@ -16,5 +16,9 @@ namespace Garlario.IoTClient.Common.Contracts
         ConnectToCloud,
         
         ReconnectToCloud,
+
+        CloudConnectionStatus,
+
+        AuthenticationCloudRefresh,
     }
 }

@@ -3,6 +3,8 @@ using Garlario.IoTClient.Common.Util.Factories;
 using Garlario.IoTClient.Common.Util.Wrappers;
 using Garlario.MAP.Contracts.Services.DependencyInjection;
 
+[assembly: DependencyInjectionModule(typeof(Garlario.IoTClient.Common.Util.DependencyInjectionModule))]
+
 namespace Garlario.IoTClient.Common.Util
 {
     /// <summary>

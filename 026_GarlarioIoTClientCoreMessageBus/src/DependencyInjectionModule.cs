@@ -3,6 +3,8 @@ using System.Linq.Expressions;
 using Garlario.IoTClient.Common.Contracts;
 using Garlario.MAP.Contracts.Services.DependencyInjection;
 
+[assembly: DependencyInjectionModule(typeof(Garlario.IoTClient.Core.MessageBus.DependencyInjectionModule))]
+
 namespace Garlario.IoTClient.Core.MessageBus
 {
     /// <summary>

@@ -1,0 +1,9 @@
+using Garlario.IoTClient.Common.Util.Wrappers;
+
+namespace Garlario.IoTClient.Common.Util.Factories
+{
+    public interface ISemaphoreSlimWrapperFactory
+    {
+        ISemaphoreSlimWrapper CreateSemeSemaphoreSlimWrapper();
+    }
+}

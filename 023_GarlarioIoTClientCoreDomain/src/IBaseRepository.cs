@@ -1,0 +1,6 @@
+namespace Garlario.IoTClient.Core.Domain;
+
+public interface IBaseRepository
+{
+    Task<int> SaveChangesAsync();
+}
