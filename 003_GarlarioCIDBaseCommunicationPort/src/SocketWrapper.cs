@@ -75,11 +75,10 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet
             {
                 // The certificate is loaded once and kept for later Connect calls; it is disposed
                 // only in Dispose, so reconnecting reuses the same instance.
-                this._certificate = new X509Certificate2();
                 // The file is looked up next to the executing assembly, not the working directory,
                 // so it must be deployed beside the binary.
                 string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                this._certificate.Import(Path.Combine(path, "MapBaseCertificate.cer"));
+                this._certificate = X509CertificateLoader.LoadCertificateFromFile(Path.Combine(path, "MapBaseCertificate.cer"));
             }
 
             // The plain TCP connection must be open before the NetworkStream is created, because
