@@ -1,6 +1,8 @@
 using Garlario.MAP.Contracts.Services.DataStore;
 using Garlario.MAP.Contracts.Services.DependencyInjection;
 
+[assembly: DependencyInjectionModule(typeof(Garlario.MAP.Services.DataStore.DiModule))]
+
 namespace Garlario.MAP.Services.DataStore
 {
     internal class DiModule : IModule

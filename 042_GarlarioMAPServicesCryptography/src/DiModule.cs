@@ -2,6 +2,8 @@ using System.Linq.Expressions;
 using Garlario.MAP.Contracts.Services.Cryptography;
 using Garlario.MAP.Contracts.Services.DependencyInjection;
 
+[assembly: DependencyInjectionModule(typeof(Garlario.MAP.Services.Cryptography.DiModule))]
+
 namespace Garlario.MAP.Services.Cryptography
 {
     internal class DiModule : IModule

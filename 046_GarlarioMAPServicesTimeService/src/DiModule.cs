@@ -1,6 +1,8 @@
 using Garlario.MAP.Contracts.Services.DependencyInjection;
 using Garlario.MAP.Contracts.Services.TimeService;
 
+[assembly: DependencyInjectionModule(typeof(Garlario.MAP.Services.TimeService.DiModule))]
+
 namespace Garlario.MAP.Services.TimeService
 {
 	public class DiModule : IModule

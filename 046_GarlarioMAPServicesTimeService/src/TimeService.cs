@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Garlario.MAP.Contracts.Services.TimeService;
+using ITimer = Garlario.MAP.Contracts.Services.TimeService.ITimer;
 
 namespace Garlario.MAP.Services.TimeService
 {
