@@ -1,6 +1,8 @@
 using Garlario.IoTClient.ReportingModule.Contracts;
 using Garlario.MAP.Contracts.Services.DependencyInjection;
 
+[assembly: DependencyInjectionModule(typeof(Garlario.IoTClient.Core.MessageHandler.DependencyInjectionModule))]
+
 namespace Garlario.IoTClient.Core.MessageHandler
 {
     internal class DependencyInjectionModule : IModule

@@ -296,7 +296,8 @@ public class ReportingMessageHandler : IMessagesSender, IDisposable
         {
             ContentType.Text => await HandleTextMessagesAsync(messages),
             ContentType.File => await HandleFileMessagesAsync(messages),
-            _ => new List<Garlario.IoTClient.ReportingModule.Contracts.ReportResult>()
+            // Only File content carries a path to upload; every other content type is sent as text.
+            _ => await HandleTextMessagesAsync(messages)
         };
     }
 
@@ -308,7 +309,7 @@ public class ReportingMessageHandler : IMessagesSender, IDisposable
 
         var convertedList =
             reportResultList.Select(s =>
-                    new Garlario.IoTClient.ReportingModule.Contracts.ReportResult(s.Id, s.Status, string.Empty))
+                    new Garlario.IoTClient.ReportingModule.Contracts.ReportResult(s.Id, (Garlario.IoTClient.ReportingModule.Contracts.ReportingStatus)s.Status, string.Empty))
                 .ToList();
 
         _loggingChannel.Log(() =>
