@@ -10,6 +10,8 @@ using Garlario.IoTClient.Core.Contracts.Cloud;
 using Garlario.IoTClient.Core.Domain;
 using Garlario.IoTClient.ReportingModule.Contracts;
 using Garlario.MAP.Contracts.Services.Logging;
+using ReportResult = Garlario.IoTClient.Core.Contracts.ReportResult;
+using ReportingStatus = Garlario.IoTClient.Core.Contracts.ReportingStatus;
 
 namespace Garlario.IoTClient.Core.IoTHubClient;
 
