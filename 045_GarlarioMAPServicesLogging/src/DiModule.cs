@@ -5,6 +5,8 @@ using Garlario.MAP.Contracts.Services.Logging.IoT;
 using Garlario.MAP.Services.Logging.Client.Channel;
 using Garlario.MAP.Services.Logging.Client.IoT;
 
+[assembly: DependencyInjectionModule(typeof(Garlario.MAP.Services.Logging.DiModule))]
+
 namespace Garlario.MAP.Services.Logging
 {
     internal class DiModule : IModule
