@@ -6,8 +6,9 @@ using Garlario.MAP.Contracts.Services.Logging;
 
 namespace Garlario.IoTClient.Security.Tests;
 
-// One class: PublicKeyIntegrity.json is read beside the module's assembly (the test output folder),
-// so these tests must not run in parallel with each other.
+// PublicKeyIntegrity.json is read beside the module's assembly (the test output folder), so every test
+// that reaches XmlDigitalSignatureTransform sits in this one collection and none runs in parallel.
+[Collection(nameof(SoftwareSecurityModuleTests))]
 public class SoftwareSecurityModuleTests : IDisposable
 {
     private static readonly string IntegrityFile = Path.Combine(
