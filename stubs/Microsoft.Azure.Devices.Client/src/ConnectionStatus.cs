@@ -18,18 +18,14 @@ public enum ConnectionStatusChangeReason
 
 public enum TransportType
 {
-    Amqp,
-    Http1,
-    Amqp_WebSocket_Only,
-    Amqp_Tcp_Only,
     Mqtt,
     Mqtt_WebSocket_Only,
     Mqtt_Tcp_Only
 }
 
+/// <summary>The stand-in hub is a folder, so the transport chosen does not change how it is reached.</summary>
 public interface ITransportSettings
 {
-    TransportType GetTransportType();
 }
 
 public delegate void ConnectionStatusChangesHandler(ConnectionStatus status, ConnectionStatusChangeReason reason);

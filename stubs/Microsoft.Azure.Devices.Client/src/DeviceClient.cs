@@ -1,7 +1,7 @@
 // Stand-in for the IoT hub device SDK (Microsoft.Azure.Devices.Client): the device client.
 // The hub is a folder on this machine: <root>/<HostName>/<DeviceId>, where <root> is the environment variable
 // IOTHUB_STANDIN_DIR or, without it, <temp folder>/iothub-standin. Inside it:
-//   d2c/                  each sent message as a JSON file (properties, content type and encoding, body)
+//   d2c/                  each sent message as a JSON file (Properties, ContentType, ContentEncoding, Body in base64)
 //   c2d/inbox/            cloud-to-device messages to deliver (*.json, in name order); moved to c2d/delivered/
 //                         when handed to the receive handler and to c2d/completed/ by CompleteAsync
 //   blobs/<container>/    uploaded files (the blob address of GetFileUploadSasUriAsync points here)

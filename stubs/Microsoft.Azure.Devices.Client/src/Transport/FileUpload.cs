@@ -45,15 +45,10 @@ namespace Microsoft.Azure.Devices.Client.Transport.Mqtt
 
     public class MqttTransportSettings : ITransportSettings
     {
-        private readonly TransportType _transportType;
-
         public MqttTransportSettings(TransportType transportType)
         {
-            _transportType = transportType;
         }
 
         public IWebProxy? Proxy { get; set; }
-
-        public TransportType GetTransportType() => _transportType;
     }
 }
