@@ -48,10 +48,8 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet
         /// </summary>
         private bool IsSocketConnected()
         {
-            var partToCheck1 = !_socket.Poll(1000, SelectMode.SelectRead);
-            var partToCheck2 = _socket.Available > 0;
-
-            return _socket.Connected && (partToCheck1 || partToCheck2);
+            // Connected is checked first: after Close the socket is disposed and Poll would throw.
+            return _socket.Connected && (!_socket.Poll(1000, SelectMode.SelectRead) || _socket.Available > 0);
         }
 
         /// <inheritdoc />
