@@ -6,6 +6,8 @@ using Garlario.MAP.Contracts.Services.DependencyInjection;
 using Garlario.MAP.Services.Cryptography;
 using Garlario.MAP.Services.DataStore;
 
+[assembly: DependencyInjectionModule(typeof(Garlario.IoTClient.Core.IoTClient.Bootstrapper.DependencyInjectionModule))]
+
 namespace Garlario.IoTClient.Core.IoTClient.Bootstrapper
 {
     internal class DependencyInjectionModule : IModule

@@ -33,9 +33,8 @@ public static class ServiceRegistry
     {
         builder.Services.AddSingleton<IDeviceClientWrapper, DeviceClientWrapper>(); // Work with device directly, used by IoTHubModule class for using device client wrapper.
         builder.Services.AddSingleton<IIoTHubModule, IoTHubModule>(); // Work with app setting, translate IIoTHubModule to IoTHubModule.
-        // Registered separately, ICloudModule and IIoTHubModule get two different singleton
-        // IoTHubModule instances.
-        builder.Services.AddSingleton<ICloudModule, IoTHubModule>(); // Needed for ICloudModule.
+        // ICloudModule is served by the same IoTHubModule instance as IIoTHubModule.
+        builder.Services.AddSingleton<ICloudModule>(serviceProvider => serviceProvider.GetRequiredService<IIoTHubModule>()); // Needed for ICloudModule.
         builder.Services.AddSingleton<IFileUploader, BlobStorageFileUploader.BlobStorageFileUploader >(); // Needed for Uploading to Blob.
         // Hosted services start in registration order, and this one only begins connecting without
         // waiting for it.

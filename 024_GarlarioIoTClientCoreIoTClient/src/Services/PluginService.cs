@@ -142,13 +142,7 @@ namespace Garlario.IoTClient.Core.IoTClient.Services
         private static string GetParentDirectory(string absolutePathOfAssembly)
         {
             var fileInfo = new FileInfo(absolutePathOfAssembly);
-            // Splitting on '\\' assumes Windows path separators; on other systems the whole path
-            // is one segment and the length becomes 0.
-            var directories = fileInfo.FullName.Split('\\');
-            var length = directories.Length - 1;
-            var directoriesToRegister = new string[length];
-            Array.Copy(directories, directoriesToRegister, length);
-            return Path.Combine(directoriesToRegister);
+            return fileInfo.DirectoryName;
         }
     }
 }
