@@ -27,7 +27,12 @@ public sealed class ReportingModuleService : IReporting, IDisposable
 
         try
         {
-            return _reportingRepository.Add(reportingMessage);
+            // This singleton hands one repository, and so one DbContext, to every gRPC stream and bus
+            // publisher, and a DbContext cannot serve concurrent calls.
+            lock (_reportingRepository)
+            {
+                return _reportingRepository.Add(reportingMessage);
+            }
         }
         catch (Exception e)
         {
