@@ -295,8 +295,9 @@ public class ReportingMessageHandler : IMessagesSender, IDisposable
         return contentType switch
         {
             ContentType.Text => await HandleTextMessagesAsync(messages),
-            ContentType.File => await HandleFileMessagesAsync(messages),
-            // Only File content carries a path to upload; every other content type is sent as text.
+            // Encrypted content is a path to an encrypted file (014 HardwareSender), so it is uploaded as a file too.
+            ContentType.File or ContentType.Encrypted => await HandleFileMessagesAsync(messages),
+            // Every other content type carries its data and is sent as text.
             _ => await HandleTextMessagesAsync(messages)
         };
     }

@@ -160,7 +160,7 @@ public sealed class ReportingTests : IDisposable
         using var handler = Handler(hub, uploader);
         var file = Path.Combine(_folder, "retry.xml");
         File.WriteAllText(file, "<data/>");
-        var retried = Message(Priority.Low, ContentType.File, file);
+        var retried = Message(Priority.Low, ContentType.Encrypted, file);
         var old = Message(Priority.Low, ContentType.File, Path.Combine(_folder, "missing.xml"), DateTimeOffset.Now.AddDays(-2));
 
         var results = await FileResults(handler, retried, old);
