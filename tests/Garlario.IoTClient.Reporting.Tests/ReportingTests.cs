@@ -114,6 +114,26 @@ public sealed class ReportingTests : IDisposable
         Assert.Equal(new[] { low.Id, failed.Id }.Order(), StoredIds().Order());
     }
 
+    [Fact]
+    public async Task Pump_survives_a_failing_send_and_sends_again()
+    {
+        var message = Message(Priority.High);
+        _services.GetRequiredService<IReporting>().Report(message);
+        var sender = new Sender(message.Id) { ThrowFirst = true };
+        var pump = new QueryBackgroundServiceForIoTClient(new NoLog(), new SemaphoreSlimWrapperFactory(), _services, sender);
+
+        var running = pump.StartFetchingDataAsync(new CancellationTokenSource());
+        await sender.SecondBatch.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        for (var i = 0; i < 50 && StoredIds().Count > 0; i++)
+        {
+            await Task.Delay(100);
+        }
+
+        pump.StopFetchingData();
+        await running.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Empty(StoredIds());
+    }
+
     private ReportingMessageHandler Handler(Hub hub, Uploader uploader) =>
         new(new NoLog(), hub, uploader, new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
         {
@@ -207,6 +227,7 @@ public sealed class ReportingTests : IDisposable
     {
         public List<IReadOnlyList<ReportingMessage>> Batches { get; } = new();
         public TaskCompletionSource SecondBatch { get; } = new(TaskCreationOptions.RunContinuationsAsynchronously);
+        public bool ThrowFirst { get; init; }
 
         public Task<IEnumerable<ReportResult>> SendMessagesAsync(IReadOnlyList<ReportingMessage> messages)
         {
@@ -214,6 +235,11 @@ public sealed class ReportingTests : IDisposable
             if (Batches.Count == 2)
             {
                 SecondBatch.SetResult();
+            }
+
+            if (ThrowFirst && Batches.Count == 1)
+            {
+                throw new ArgumentException("The batch cannot be sent.");
             }
 
             return Task.FromResult(messages.Select(m => new ReportResult(m.Id, m.Id == accepted ? ReportingStatus.Success : ReportingStatus.Failed)));
