@@ -61,17 +61,16 @@ public sealed class ConfigurationTests : IDisposable
     }
 
     [Theory]
-    [InlineData("", "8080", null, "InvalidProxyConfig")]
-    [InlineData("proxy", "80a", null, "InvalidProxyConfig")]
-    [InlineData("proxy", "", null, "InvalidProxyConfig")]
-    [InlineData("", "", "not-a-certificate", "InvalidCertificate")]
-    public async Task SetConfigurationsRefusesAnInvalidProxyOrCertificate(string proxyHost, string proxyPort, string? certificateContent, string error)
+    [InlineData("", "8080", false, "InvalidProxyConfig")]
+    [InlineData("proxy", "80a", false, "InvalidProxyConfig")]
+    [InlineData("proxy", "", false, "InvalidProxyConfig")]
+    [InlineData("", "", true, "InvalidCertificate")]
+    public async Task SetConfigurationsRefusesAnInvalidProxyOrCertificate(string proxyHost, string proxyPort, bool notACertificate, string error)
     {
         var request = Request("Lab 1", proxyHost, proxyPort);
-        if (certificateContent != null)
+        if (notACertificate)
         {
-            request.CustomCertificatePath = Path.Combine(Path.GetTempPath(), $"cert-{Guid.NewGuid():N}.cer");
-            await File.WriteAllTextAsync(request.CustomCertificatePath, certificateContent);
+            request.CustomCertificatePath = _client.DatabaseFile;
         }
 
         var response = await _client.Grpc.SetConfigurations(request, null!);
