@@ -8,6 +8,8 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Contracts
         /// <summary>
         /// Universal is listed as a platform alongside the specific instruments.
         /// </summary>
-        Universal
+        Universal,
+        Preinstaller,
+        NukkiPreinstaller
     }
 }

@@ -2,6 +2,8 @@ using System.Runtime.Versioning;
 using Garlario.IoTClient.Plugins.ConfigurationManagement.Contracts;
 using Garlario.MAP.Contracts.Services.DependencyInjection;
 
+[assembly: DependencyInjectionModule(typeof(Garlario.IoTClient.Plugins.ConfigurationManagement.Core.DependencyInjectionModule))]
+
 namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Core;
 
 /// <summary>

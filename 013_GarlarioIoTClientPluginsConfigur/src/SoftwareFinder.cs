@@ -219,8 +219,9 @@ public class SoftwareFinder : ISoftwareFinder
         }
 
         // The product code is the last segment of the key name with its braces removed; it may not
-        // be a GUID, and then no upgrade code is found.
-        return name.Split(Path.DirectorySeparatorChar).Last()
+        // be a GUID, and then no upgrade code is found. Registry names are separated by '\' on
+        // every platform.
+        return name.Split('\\').Last()
             .Replace("{", "", StringComparison.InvariantCulture)
             .Replace("}", "", StringComparison.InvariantCulture);
     }

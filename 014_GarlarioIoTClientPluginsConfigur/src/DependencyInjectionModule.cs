@@ -1,3 +1,5 @@
+[assembly: Garlario.MAP.Contracts.Services.DependencyInjection.DependencyInjectionModule(typeof(Garlario.IoTClient.Plugins.ConfigurationManagement.FluentEvo.DependencyInjectionModule))]
+
 namespace Garlario.IoTClient.Plugins.ConfigurationManagement.FluentEvo
 {
     using System;

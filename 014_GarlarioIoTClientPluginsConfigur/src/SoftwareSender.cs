@@ -16,6 +16,7 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.FluentEvo
     using Garlario.MAP.Contracts.Services.Logging;
 
     using IMessageBus = Garlario.IoTClient.Common.Contracts.IMessageBus;
+    using MessageType = Garlario.IoTClient.ReportingModule.Contracts.MessageType;
 
     /// <summary>
     /// Publishes the installed software of the instrument and stores it in the repository.

@@ -8,6 +8,7 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.FluentEvo.Senders
     using Garlario.IoTClient.ReportingModule.Contracts;
     using Garlario.MAP.Contracts.Services.Logging;
     using Severity = Garlario.MAP.Contracts.Services.Logging.Severity;
+    using MessageType = Garlario.IoTClient.ReportingModule.Contracts.MessageType;
 
     /// <summary>
     /// Publishes the hardware description file content and the newest configuration file path.

@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Routing;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Garlario.IoTClient.Common.Contracts;
 using Garlario.IoTClient.Plugins.ConfigurationManagement.Contracts;
@@ -12,7 +11,7 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
         {
         }
 
-        public void Start(IEndpointRouteBuilder routeBuilder, IMessageBus messageBus, IConfiguration configuration)
+        public void Start(IEndpointRouteBuilder routeBuilder)
         {
             // Resolving the singleton is what starts it, because its constructor sends immediately
             // and arms the daily timer.

@@ -4,6 +4,8 @@ using Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter.QcData;
 using Garlario.IoTClient.Plugins.ConfigurationManagement.Contracts;
 using Garlario.MAP.Contracts.Services.DependencyInjection;
 
+[assembly: DependencyInjectionModule(typeof(Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter.DependencyInjectionModule))]
+
 namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
 {
     internal class DependencyInjectionModule : IModule

@@ -6,6 +6,7 @@ using Garlario.IoTClient.Common.Services.Serialization;
 using Garlario.IoTClient.Plugins.ConfigurationManagement.Contracts;
 using Garlario.IoTClient.ReportingModule.Contracts;
 using Garlario.MAP.Contracts.Services.Logging;
+using MessageType = Garlario.IoTClient.ReportingModule.Contracts.MessageType;
 
 namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
 {
@@ -44,12 +45,12 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
             }
 
             var reportingPayload = new ReportingPayload(
-                data: JsonSerializerWrapper.SerializeToUtf8Bytes(new { osData = operatingSystemData, buildVersion }),
-                description: "Operating System Data",
-                signalVersion: 1);
+                payload: JsonSerializerWrapper.SerializeToUtf8Bytes(new { osData = operatingSystemData, buildVersion }),
+                payloadType: "Operating System Data",
+                version: 1);
             var reportingMessage = new ReportingMessage(Guid.NewGuid(), MessageType.Signal, ContentType.Json,
                 Priority.Normal, DateTimeOffset.UtcNow, reportingPayload);
-            _messageBus.Publish(subscriberId: "ReportingMessage", reportingMessage);
+            _messageBus.Publish(topic: "ReportingMessage", reportingMessage);
             _loggingChannel.Log(() => "Enqueue message successful");
         }
 

@@ -9,6 +9,7 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter.QcData
     using Garlario.IoTClient.Plugins.ConfigurationManagement.Contracts;
     using Garlario.IoTClient.ReportingModule.Contracts;
     using Garlario.MAP.Contracts.Services.Logging;
+    using MessageType = Garlario.IoTClient.ReportingModule.Contracts.MessageType;
 
     /// <summary>
     /// Creates message content and sends the sent message.
