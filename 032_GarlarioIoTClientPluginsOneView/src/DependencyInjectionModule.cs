@@ -1,3 +1,5 @@
+[assembly: Garlario.MAP.Contracts.Services.DependencyInjection.DependencyInjectionModule(typeof(Garlario.IoTClient.Plugins.OneView.DependencyInjectionModule))]
+
 namespace Garlario.IoTClient.Plugins.OneView;
 
 using Common.Contracts;
