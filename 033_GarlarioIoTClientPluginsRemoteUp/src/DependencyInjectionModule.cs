@@ -1,6 +1,8 @@
 using Garlario.IoTClient.Common.Contracts;
 using Garlario.MAP.Contracts.Services.DependencyInjection;
 
+[assembly: DependencyInjectionModule(typeof(Garlario.IoTClient.Plugins.RemoteUpdate.DependencyInjectionModule))]
+
 namespace Garlario.IoTClient.Plugins.RemoteUpdate;
 
 internal class DependencyInjectionModule : IModule

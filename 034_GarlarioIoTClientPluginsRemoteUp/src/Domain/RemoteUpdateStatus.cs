@@ -7,6 +7,7 @@ namespace Garlario.IoTClient.Plugins.RemoteUpdate.Services.Domain
     {
         Unknown = -1,
         New = 0,
+        InProgress = 2,
         Available = 6,
         Downloading = 7,
         Downloaded = 1,
@@ -14,6 +15,7 @@ namespace Garlario.IoTClient.Plugins.RemoteUpdate.Services.Domain
         Notified = 8,
         Installing = 9,
         Completed = 3,
-        Failed = 4
+        Failed = 4,
+        StandBy = 10
     }
 }

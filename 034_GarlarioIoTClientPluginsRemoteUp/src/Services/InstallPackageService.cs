@@ -1,0 +1,114 @@
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Text;
+using Garlario.IoTClient.Plugins.RemoteUpdate.Services.Domain;
+using Garlario.MAP.Contracts.Services.Logging;
+using Microsoft.Extensions.Configuration;
+
+namespace Garlario.IoTClient.Plugins.RemoteUpdate.Services.Services
+{
+    /// <summary>
+    /// Installs packages with the Windows Installer program (setting RemoteUpdate:MsiexecPath, else msiexec) and reads
+    /// MSI data through msi.dll.
+    /// </summary>
+    public class InstallPackageService : IInstallPackageService
+    {
+        private const int MsiDbOpenReadOnly = 0;
+        private readonly IPackageVerificationService _packageVerificationService;
+        private readonly ILoggingChannel _loggingChannel;
+        private readonly string _msiexecPath;
+
+        public InstallPackageService(IPackageVerificationService packageVerificationService, IConfiguration configuration,
+            ILoggingChannelFactory channelFactory)
+        {
+            _packageVerificationService = packageVerificationService;
+            _msiexecPath = configuration["RemoteUpdate:MsiexecPath"] ?? "msiexec";
+            _loggingChannel = channelFactory.CreateChannel(typeof(InstallPackageService));
+        }
+
+        /// <summary>
+        /// Runs a quiet install of the downloaded file; the installer's exit code gives the status (0, 1641, 3010, else Fail).
+        /// </summary>
+        public async Task<InstallStatus> InstallAsync(RemoteUpdatePackage package)
+        {
+            using var process = Process.Start(new ProcessStartInfo(_msiexecPath, new[] { "/i", package.FilePath!, "/qn" }) { UseShellExecute = false })!;
+            await process.WaitForExitAsync();
+            _loggingChannel.Log(() => $"Installer of package {package.Id} exited with {process.ExitCode}", Severity.Informational);
+            return Enum.IsDefined(typeof(InstallStatus), process.ExitCode) ? (InstallStatus)process.ExitCode : InstallStatus.Fail;
+        }
+
+        /// <summary>
+        /// A package whose product is already registered (e.g. installed before a reboot) is not installed again.
+        /// </summary>
+        public Task<InstallStatus> HandleInProgressInstallationAsync(RemoteUpdatePackage package)
+        {
+            return PackageRegisteredInRegistry(package) ? Task.FromResult(InstallStatus.Success) : InstallAsync(package);
+        }
+
+        public string GetMsiProperty(string msiFile, string property)
+        {
+            MsiOpenDatabase(msiFile, (IntPtr)MsiDbOpenReadOnly, out var database);
+            try
+            {
+                MsiDatabaseOpenView(database, $"SELECT `Value` FROM `Property` WHERE `Property`='{property}'", out var view);
+                try
+                {
+                    MsiViewExecute(view, IntPtr.Zero);
+                    if (MsiViewFetch(view, out var record) != 0)
+                    {
+                        return string.Empty;
+                    }
+
+                    var buffer = new StringBuilder(256);
+                    var length = buffer.Capacity;
+                    MsiRecordGetString(record, 1, buffer, ref length);
+                    MsiCloseHandle(record);
+                    return buffer.ToString();
+                }
+                finally
+                {
+                    MsiCloseHandle(view);
+                }
+            }
+            finally
+            {
+                MsiCloseHandle(database);
+            }
+        }
+
+        public bool PackageRegisteredInRegistry(RemoteUpdatePackage package) =>
+            _packageVerificationService.VerifyRegisteredInRegistry(package.ProductCode ?? string.Empty);
+
+        public bool PackageLowerVersionInstalled(RemoteUpdatePackage package) =>
+            _packageVerificationService.VerifyLowerVersionInstalled(
+                GetProductCodeOfAlreadyInstalledPackage(package.UpgradeCode ?? string.Empty), package.Version ?? string.Empty);
+
+        public string GetProductCodeOfAlreadyInstalledPackage(string upgradeCode)
+        {
+            // 39 characters: a braced GUID product code and the terminating null.
+            var buffer = new StringBuilder(39);
+            return MsiEnumRelatedProducts(upgradeCode, 0, 0, buffer) == 0 ? buffer.ToString() : string.Empty;
+        }
+
+        [DllImport("msi.dll", CharSet = CharSet.Unicode)]
+        private static extern uint MsiEnumRelatedProducts(string upgradeCode, int reserved, int productIndex, StringBuilder productBuffer);
+
+        [DllImport("msi.dll", CharSet = CharSet.Unicode)]
+        private static extern uint MsiOpenDatabase(string databasePath, IntPtr persist, out IntPtr database);
+
+        [DllImport("msi.dll", CharSet = CharSet.Unicode)]
+        private static extern uint MsiDatabaseOpenView(IntPtr database, string query, out IntPtr view);
+
+        [DllImport("msi.dll")]
+        private static extern uint MsiViewExecute(IntPtr view, IntPtr record);
+
+        [DllImport("msi.dll")]
+        private static extern uint MsiViewFetch(IntPtr view, out IntPtr record);
+
+        [DllImport("msi.dll", CharSet = CharSet.Unicode)]
+        private static extern uint MsiRecordGetString(IntPtr record, int field, StringBuilder value, ref int length);
+
+        [DllImport("msi.dll")]
+        private static extern uint MsiCloseHandle(IntPtr handle);
+    }
+}
