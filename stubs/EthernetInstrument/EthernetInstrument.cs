@@ -17,7 +17,6 @@ namespace EthernetInstrument
     using System.Security.Cryptography.X509Certificates;
     using System.Text;
     using System.Threading;
-    using System.Threading.Tasks;
 
     using Garlario.CID.Base.Communication.Port.Ethernet.Configuration;
     using Garlario.CID.Base.Communication.Shared.Win32;
@@ -40,11 +39,11 @@ namespace EthernetInstrument
             _serialNumber = serialNumber;
             _listener = new TcpListener(configuration.IpAddress, configuration.Port);
             _listener.Start();
-            Task.Run(AcceptLoop);
+            new Thread(AcceptLoop) { IsBackground = true, Name = "Instrument stand-in accept" }.Start();
         }
 
         /// <summary>
-        /// The device's self-signed TLS certificate (CN and DNS name TeControl); a host trusts it by
+        /// The device's self-signed TLS certificate (CN and DNS name TeControl, made once per process); a host trusts it by
         /// adding it to its root store.
         /// </summary>
         public static X509Certificate2 Certificate => ServerCertificate.Value;
@@ -112,7 +111,8 @@ namespace EthernetInstrument
         {
             using (var key = ECDsa.Create(ECCurve.NamedCurves.nistP256))
             {
-                var request = new CertificateRequest("CN=TeControl", key, HashAlgorithmName.SHA256);
+                // A subject of its own per certificate, so a chain never picks another run's TeControl root.
+                var request = new CertificateRequest($"CN=TeControl, O=Instrument stand-in {Guid.NewGuid():N}", key, HashAlgorithmName.SHA256);
                 var names = new SubjectAlternativeNameBuilder();
                 names.AddDnsName("TeControl");
                 request.CertificateExtensions.Add(names.Build());
@@ -121,20 +121,24 @@ namespace EthernetInstrument
             }
         }
 
-        private async Task AcceptLoop()
+        /// <summary>
+        /// Each connection is served on a thread of its own, so a busy thread pool on the host side
+        /// never stalls the device.
+        /// </summary>
+        private void AcceptLoop()
         {
             while (true)
             {
                 TcpClient client;
                 try
                 {
-                    client = await _listener.AcceptTcpClientAsync();
+                    client = _listener.AcceptTcpClient();
                 }
                 catch (Exception)
                 {
                     return; // listener stopped
                 }
-                _ = Task.Run(() => Serve(client));
+                new Thread(() => Serve(client)) { IsBackground = true, Name = "Instrument stand-in connection" }.Start();
             }
         }
 

@@ -102,6 +102,8 @@ public class EthernetTests : IClassFixture<TrustedInstrumentCertificate>
         scanner.Start(_listener, _log);
         var (port, id) = Discover(instrument);
         port.Open();
+        scanner.TimedScanForOfflineDevices(null, null);
+        Assert.Empty(_listener.Lost);
 
         instrument.Dispose();
         Assert.True(SpinWait.SpinUntil(() => !((EthernetPort)port).Online, 5000));
@@ -128,10 +130,10 @@ public class EthernetTests : IClassFixture<TrustedInstrumentCertificate>
     /// <summary>The device announces itself until the scanner has bound its discovery port and registered it.</summary>
     private (IPort Port, ConnectionId Id) Discover(Instrument instrument)
     {
-        for (var i = 0; i < 50; i++)
+        for (var i = 0; i < 20; i++)
         {
             instrument.Announce();
-            if (_listener.New.TryTake(out var found, 200))
+            if (_listener.New.TryTake(out var found, 500))
             {
                 return found;
             }
