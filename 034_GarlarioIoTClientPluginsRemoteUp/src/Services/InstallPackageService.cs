@@ -13,7 +13,7 @@ namespace Garlario.IoTClient.Plugins.RemoteUpdate.Services.Services
     /// </summary>
     public class InstallPackageService : IInstallPackageService
     {
-        private const int MsiDbOpenReadOnly = 0;
+        private const uint MsiOpenPackageFlagsIgnoreMachineState = 1;
         private readonly IPackageVerificationService _packageVerificationService;
         private readonly ILoggingChannel _loggingChannel;
         private readonly string _msiexecPath;
@@ -47,33 +47,16 @@ namespace Garlario.IoTClient.Plugins.RemoteUpdate.Services.Services
 
         public string GetMsiProperty(string msiFile, string property)
         {
-            MsiOpenDatabase(msiFile, (IntPtr)MsiDbOpenReadOnly, out var database);
-            try
+            if (MsiOpenPackageEx(msiFile, MsiOpenPackageFlagsIgnoreMachineState, out var package) != 0)
             {
-                MsiDatabaseOpenView(database, $"SELECT `Value` FROM `Property` WHERE `Property`='{property}'", out var view);
-                try
-                {
-                    MsiViewExecute(view, IntPtr.Zero);
-                    if (MsiViewFetch(view, out var record) != 0)
-                    {
-                        return string.Empty;
-                    }
+                return string.Empty;
+            }
 
-                    var buffer = new StringBuilder(256);
-                    var length = buffer.Capacity;
-                    MsiRecordGetString(record, 1, buffer, ref length);
-                    MsiCloseHandle(record);
-                    return buffer.ToString();
-                }
-                finally
-                {
-                    MsiCloseHandle(view);
-                }
-            }
-            finally
-            {
-                MsiCloseHandle(database);
-            }
+            var buffer = new StringBuilder(256);
+            var length = buffer.Capacity;
+            var result = MsiGetProperty(package, property, buffer, ref length);
+            MsiCloseHandle(package);
+            return result == 0 ? buffer.ToString() : string.Empty;
         }
 
         public bool PackageRegisteredInRegistry(RemoteUpdatePackage package) =>
@@ -94,19 +77,10 @@ namespace Garlario.IoTClient.Plugins.RemoteUpdate.Services.Services
         private static extern uint MsiEnumRelatedProducts(string upgradeCode, int reserved, int productIndex, StringBuilder productBuffer);
 
         [DllImport("msi.dll", CharSet = CharSet.Unicode)]
-        private static extern uint MsiOpenDatabase(string databasePath, IntPtr persist, out IntPtr database);
+        private static extern uint MsiOpenPackageEx(string packagePath, uint options, out IntPtr package);
 
         [DllImport("msi.dll", CharSet = CharSet.Unicode)]
-        private static extern uint MsiDatabaseOpenView(IntPtr database, string query, out IntPtr view);
-
-        [DllImport("msi.dll")]
-        private static extern uint MsiViewExecute(IntPtr view, IntPtr record);
-
-        [DllImport("msi.dll")]
-        private static extern uint MsiViewFetch(IntPtr view, out IntPtr record);
-
-        [DllImport("msi.dll", CharSet = CharSet.Unicode)]
-        private static extern uint MsiRecordGetString(IntPtr record, int field, StringBuilder value, ref int length);
+        private static extern uint MsiGetProperty(IntPtr install, string name, StringBuilder value, ref int length);
 
         [DllImport("msi.dll")]
         private static extern uint MsiCloseHandle(IntPtr handle);
