@@ -447,6 +447,7 @@ public class IoTHubModule : IIoTHubModule
     {
         _messageBus.Subscribe(MessageTopicName.ConnectToCloud.ToString(), OnConnectToCloudHandler);
         _messageBus.Subscribe(MessageTopicName.ReconnectToCloud.ToString(), OnReConnectToCloudHandler);
+        _messageBus.Subscribe(MessageTopicName.AuthenticationCloudRefresh.ToString(), OnReConnectToCloudHandler);
     }
 
     /// <summary>

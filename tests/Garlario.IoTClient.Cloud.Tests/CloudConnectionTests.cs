@@ -107,6 +107,16 @@ public sealed class CloudConnectionTests : IDisposable
     }
 
     [Fact]
+    public async Task FreshRegistrationConnects()
+    {
+        CreateModule();
+
+        _bus.Publish("AuthenticationCloudRefresh", $"HostName={_host};DeviceId=device-1;SharedAccessKey=a2V5");
+
+        await WaitUntilAsync(() => _statuses.Contains(CloudConnectionStatus.Connected));
+    }
+
+    [Fact]
     public async Task ConnectionStringWithoutKeyIsRefused()
     {
         var module = CreateModule(connectionString: $"HostName={_host};DeviceId=device-1");
