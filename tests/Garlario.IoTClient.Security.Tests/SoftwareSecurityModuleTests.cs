@@ -42,6 +42,42 @@ public class SoftwareSecurityModuleTests : IDisposable
     }
 
     [Fact]
+    public void Transform_writes_the_version_sheet_canonically_without_its_signature()
+    {
+        // Nothing moves the data folder, so the file is written where the code puts it and removed afterwards.
+        var sheet = Path.Combine(Path.GetDirectoryName(IntegrityFile)!, "VersionSheet.xml");
+        File.WriteAllText(sheet, """
+            <?xml version="1.0"?>
+            <!-- comment -->
+            <ProductConfiguration Version="1.2" Name="IoT" xmlns="http://schemas.garlario.net/productconfiguration/v1/ProductConfigurationSheet.xsd">
+              <Signature>c2lnbmF0dXJl</Signature>
+            </ProductConfiguration>
+            """);
+        File.WriteAllText(IntegrityFile, """{"Payload":{"Products":[{"ProductId":"p","VersionSheetFile":"VersionSheet.xml"}]},"Signature":"s"}""");
+        try
+        {
+            new XmlDigitalSignatureTransform(_logging).Transform();
+
+            var canonical = File.ReadAllText(TransformFile);
+            Assert.DoesNotContain("Signature", canonical);
+            Assert.DoesNotContain("comment", canonical);
+            Assert.Contains("Name=\"IoT\" Version=\"1.2\"", canonical);
+            Assert.Empty(_logging.Entries);
+        }
+        finally
+        {
+            File.Delete(sheet);
+            var folder = Path.GetDirectoryName(TransformFile)!;
+            Directory.Delete(folder, true);
+            // Its parents go too where this test made them and nothing else has come into them.
+            foreach (var parent in new[] { Path.GetDirectoryName(folder)!, Path.GetDirectoryName(Path.GetDirectoryName(folder)!)! })
+            {
+                try { Directory.Delete(parent); } catch (IOException) { }
+            }
+        }
+    }
+
+    [Fact]
     public void Transform_with_a_broken_integrity_document_logs_an_error_and_writes_nothing()
     {
         File.WriteAllText(IntegrityFile, "{}");
