@@ -7,18 +7,5 @@ namespace Garlario.CID.API.Shared
     /// </summary>
     public class CoreException : Exception
     {
-        public CoreException()
-        {
-        }
-
-        public CoreException(string message)
-            : base(message)
-        {
-        }
-
-        public CoreException(string message, Exception innerException)
-            : base(message, innerException)
-        {
-        }
     }
 }

@@ -6,46 +6,37 @@ namespace Garlario.CID.Base.Communication.Shared
     /// Identifies a connected device by port type, manufacturer, product, product id and serial
     /// number; two ids are equal when all five parts are equal.
     /// </summary>
-    public class ConnectionId : IEquatable<ConnectionId>
+    public class ConnectionId
     {
+        private readonly string _portType;
+        private readonly string _manufacturer;
+        private readonly string _product;
+        private readonly string _productId;
+        private readonly string _serial;
+
         public ConnectionId(string portType, string manufacturer, string product, string productId, string serial)
         {
-            PortType = portType;
-            Manufacturer = manufacturer;
-            Product = product;
-            ProductId = productId;
-            Serial = serial;
-        }
-
-        public string PortType { get; }
-
-        public string Manufacturer { get; }
-
-        public string Product { get; }
-
-        public string ProductId { get; }
-
-        public string Serial { get; }
-
-        public bool Equals(ConnectionId other)
-        {
-            return other != null && PortType == other.PortType && Manufacturer == other.Manufacturer && Product == other.Product
-                   && ProductId == other.ProductId && Serial == other.Serial;
+            _portType = portType;
+            _manufacturer = manufacturer;
+            _product = product;
+            _productId = productId;
+            _serial = serial;
         }
 
         public override bool Equals(object obj)
         {
-            return Equals(obj as ConnectionId);
+            return obj is ConnectionId other && _portType == other._portType && _manufacturer == other._manufacturer
+                   && _product == other._product && _productId == other._productId && _serial == other._serial;
         }
 
         public override int GetHashCode()
         {
-            return HashCode.Combine(PortType, Manufacturer, Product, ProductId, Serial);
+            return HashCode.Combine(_portType, _manufacturer, _product, _productId, _serial);
         }
 
         public override string ToString()
         {
-            return $"{PortType}:{Manufacturer}:{Product}:{ProductId}:{Serial}";
+            return $"{_portType}:{_manufacturer}:{_product}:{_productId}:{_serial}";
         }
     }
 }

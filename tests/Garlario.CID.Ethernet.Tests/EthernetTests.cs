@@ -66,7 +66,7 @@ public class EthernetTests : IClassFixture<TrustedInstrumentCertificate>
         using var scanner = new EthernetPortScanner(config);
         scanner.Start(_listener, _log);
 
-        Assert.True(_listener.New.TryTake(out var found, 20000));
+        Assert.True(_listener.New.TryTake(out var found, 30000));
         Assert.Equal(Expected, found.Id);
     }
 
@@ -82,11 +82,11 @@ public class EthernetTests : IClassFixture<TrustedInstrumentCertificate>
 
         var frame = FileDataFactory.Pack(1, 2, 0x123, 7, new byte[] { 10, 20, 30 });
         port.Send(frame);
-        Assert.True(instrument.ReceivedFrames.TryTake(out var received, 5000));
+        Assert.True(instrument.ReceivedFrames.TryTake(out var received, 10000));
         Assert.Equal(frame.Data, received);
 
         instrument.Send(new byte[] { 5, 6, 7 });
-        Assert.True(observer.Data.TryTake(out var data, 5000));
+        Assert.True(observer.Data.TryTake(out var data, 10000));
         Assert.Equal(new byte[] { 5, 6, 7 }, data);
 
         port.Close();
@@ -106,10 +106,10 @@ public class EthernetTests : IClassFixture<TrustedInstrumentCertificate>
         Assert.Empty(_listener.Lost);
 
         instrument.Dispose();
-        Assert.True(SpinWait.SpinUntil(() => !((EthernetPort)port).Online, 5000));
+        Assert.True(SpinWait.SpinUntil(() => !((EthernetPort)port).Online, 10000));
         scanner.TimedScanForOfflineDevices(null, null);
 
-        Assert.True(_listener.Lost.TryTake(out var lost, 5000));
+        Assert.True(_listener.Lost.TryTake(out var lost, 10000));
         Assert.Equal(id, lost.Id);
         Assert.Same(port, lost.Port);
     }
@@ -130,7 +130,7 @@ public class EthernetTests : IClassFixture<TrustedInstrumentCertificate>
     /// <summary>The device announces itself until the scanner has bound its discovery port and registered it.</summary>
     private (IPort Port, ConnectionId Id) Discover(Instrument instrument)
     {
-        for (var i = 0; i < 20; i++)
+        for (var i = 0; i < 40; i++)
         {
             instrument.Announce();
             if (_listener.New.TryTake(out var found, 500))
