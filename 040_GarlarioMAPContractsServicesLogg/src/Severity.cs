@@ -13,7 +13,6 @@ namespace Garlario.MAP.Contracts.Services.Logging
         Critical = 16,
 
         // Other names that callers use, each with the value of the member it matches.
-        Trace = Debug,
         Information = Info,
         Informational = Info,
         Notice = Info,

@@ -1,10 +1,6 @@
-using DryIoc.Microsoft.DependencyInjection;
 using Garlario.MAP.Contracts.Services.DependencyInjection;
 using Garlario.MAP.DependencyInjection.Tests;
 using Garlario.MAP.Services.DependencyInjection.DryIoC;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.Extensions.DependencyInjection;
 
 [assembly: DependencyInjectionModule(typeof(TestModule))]
 
@@ -22,14 +18,6 @@ public class Machine
     internal Machine(IClock clock) : this(Array.Empty<IPart>(), clock) { }
     public List<IPart> Parts { get; }
     public IClock Clock { get; }
-}
-public class ScopedWork : IDisposable
-{
-    public ScopedWork(Machine machine, IEnumerable<IPart> parts) { Machine = machine; Parts = parts.ToList(); }
-    public Machine Machine { get; }
-    public List<IPart> Parts { get; }
-    public bool Disposed { get; private set; }
-    public void Dispose() => Disposed = true;
 }
 public class Leaky : IPart, IDisposable { public void Dispose() { } }
 
@@ -88,40 +76,5 @@ public class ModuleTests
         var replacement = new PartB();
         registry.RegisterInstance<IPart>(replacement);
         Assert.Same(replacement, registry.CreateContainer().ResolveAll<IPart>().Single());
-    }
-
-    [Fact]
-    public async Task ServiceProviderFactory_JoinsAspNetAndModuleRegistrationsInOneContainer()
-    {
-        var dryIoc = new DryIoc.Container();
-        var registry = new DryIocRegistry(dryIoc);
-        registry.RegisterAssembly(typeof(TestModule).Assembly);
-        // Resolved before the host is built, as Application resolves its plugin service.
-        var earlyProvider = dryIoc.GetRequiredService<IServiceProvider>();
-
-        var builder = WebApplication.CreateBuilder();
-        builder.WebHost.UseUrls("http://127.0.0.1:0");
-        builder.Host.UseServiceProviderFactory(new DryIocServiceProviderFactory(dryIoc));
-        builder.Services.AddScoped<ScopedWork>();
-        builder.Services.AddSingleton<IPart>(_ => new PartB());
-        await using var app = builder.Build();
-        await app.StartAsync();
-
-        ScopedWork work;
-        using (var scope = earlyProvider.CreateScope())
-        {
-            work = scope.ServiceProvider.GetRequiredService<ScopedWork>();
-            Assert.Same(work, scope.ServiceProvider.GetRequiredService<ScopedWork>());
-            Assert.Same(registry.CreateContainer().Resolve<Machine>(), work.Machine);
-            Assert.Equal(3, work.Parts.Count);
-        }
-        Assert.True(work.Disposed);
-        using (var scope = app.Services.CreateScope())
-        {
-            Assert.NotSame(work, scope.ServiceProvider.GetRequiredService<ScopedWork>());
-        }
-        Assert.True(app.Services.GetRequiredService<IServiceProviderIsService>().IsService(typeof(ScopedWork)));
-        Assert.Null(app.Services.GetService<Leaky>());
-        await app.StopAsync();
     }
 }

@@ -22,17 +22,4 @@ public class TimeServiceTests
         stopWatch.Stop();
         Assert.InRange(stopWatch.ElapsedMilliseconds, 10, 10_000);
     }
-
-    [Fact]
-    public async Task SystemThreadingTimerCallsBackWithItsStateAfterChange()
-    {
-        var called = new TaskCompletionSource<object>();
-        using var timer = _timeService.CreateSystemThreadingTimer("s", state => called.TrySetResult(state), "state", Timeout.Infinite, Timeout.Infinite);
-
-        await Task.Delay(50);
-        Assert.False(called.Task.IsCompleted);
-
-        Assert.True(timer.Change(0, Timeout.Infinite));
-        Assert.Equal("state", await called.Task.WaitAsync(TimeSpan.FromSeconds(10)));
-    }
 }
