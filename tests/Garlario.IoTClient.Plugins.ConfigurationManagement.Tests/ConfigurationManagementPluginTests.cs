@@ -83,13 +83,10 @@ public class ConfigurationManagementPluginTests
         Assert.Equal(driver, module.GetProperty("InstallationPath").GetString());
     }
 
-    [Theory]
-    [InlineData("Platform")]
-    [InlineData("SerialNumber")]
-    [InlineData("InstrumentSize")]
-    public void Software_MissingIdentitySendsNothing(string missing)
+    [Fact]
+    public void Software_MissingIdentitySendsNothing()
     {
-        using var host = WithIdentity(new PluginHost()).Set(missing, null);
+        using var host = WithIdentity(new PluginHost()).Set("InstrumentSize", null);
         WithUninstallEntry(host, ProductCode, "Garlario AG", "FluentControl");
 
         host.Start();

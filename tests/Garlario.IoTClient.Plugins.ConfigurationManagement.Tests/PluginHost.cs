@@ -72,6 +72,9 @@ internal sealed class PluginHost : IDisposable, IDataStoreConfiguration, ILoggin
         registry.RegisterDirectory(pluginFolder);
         var container = registry.CreateContainer();
 
+        // Tests that set up no hardware or QC files still keep the plug-in out of the machine's data folders.
+        _stored.TryAdd("SystemInfo", ("FluentEvo.SystemInfo", new { HardwareInfoFilePath = Path.Combine(Dir("hardware"), "InstrumentInfo.xml") }));
+        _stored.TryAdd("IQcDataPaths", ("Contracts.IQcDataPaths", new { SourcePaths = new[] { Dir("qc") }, ArchivePath = Path.Combine(Folder, "archive") }));
         var dataStore = container.Resolve<IDataStore>();
         foreach (var (name, (type, content)) in _stored)
         {

@@ -40,7 +40,8 @@ public class OneViewTests
             }));
         });
 
-        var response = await plugins.Service<OneViewGrpcService>().GetIntrospectData(Request(id.ToString()), new CallContext());
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(30));
+        var response = await plugins.Service<OneViewGrpcService>().GetIntrospectData(Request(id.ToString()), new CallContext(timeout.Token));
 
         Assert.Equal(MessageType.Command, sent!.MessageType);
         Assert.Equal("{}", System.Text.Encoding.UTF8.GetString(sent.Payload));

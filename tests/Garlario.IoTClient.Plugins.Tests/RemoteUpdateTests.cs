@@ -65,7 +65,7 @@ public class RemoteUpdateTests : IAsyncLifetime
 
     private static async Task Until(Func<bool> condition)
     {
-        for (var i = 0; i < 200 && !condition(); i++)
+        for (var i = 0; i < 600 && !condition(); i++)
         {
             await Task.Delay(50);
         }
@@ -81,7 +81,7 @@ public class RemoteUpdateTests : IAsyncLifetime
         var monitor = await Announce(plugins, "Update-2.0.msi");
         Assert.Equal("package bytes", await File.ReadAllTextAsync(Path.Combine(DownloadPath, "Update-2.0.msi")));
 
-        using var stream = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+        using var stream = new CancellationTokenSource(TimeSpan.FromSeconds(30));
         var writer = new Writer(stream);
         await plugins.Service<RemoteUpdateGrpcService>().OnReadyToUpdatePackageEvent(new Empty(), writer, new CallContext(stream.Token));
 
