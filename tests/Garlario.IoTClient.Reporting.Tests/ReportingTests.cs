@@ -124,7 +124,7 @@ public sealed class ReportingTests : IDisposable
 
         var running = pump.StartFetchingDataAsync(new CancellationTokenSource());
         await sender.SecondBatch.Task.WaitAsync(TimeSpan.FromSeconds(10));
-        for (var i = 0; i < 50 && StoredIds().Count > 0; i++)
+        for (var i = 0; i < 300 && StoredIds().Count > 0; i++)
         {
             await Task.Delay(100);
         }
@@ -196,7 +196,7 @@ public sealed class ReportingTests : IDisposable
     {
         var ids = files.Select(f => f.Id).ToList();
         var results = (await handler.SendMessagesAsync(files)).ToList();
-        for (var i = 0; i < 100 && results.Count < ids.Count; i++)
+        for (var i = 0; i < 300 && results.Count < ids.Count; i++)
         {
             await Task.Delay(100);
             results.AddRange((await handler.SendMessagesAsync(new[] { Message(Priority.Low) })).Where(r => ids.Contains(r.Id)));

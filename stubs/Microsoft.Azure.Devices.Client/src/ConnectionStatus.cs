@@ -18,9 +18,7 @@ public enum ConnectionStatusChangeReason
 
 public enum TransportType
 {
-    Mqtt,
-    Mqtt_WebSocket_Only,
-    Mqtt_Tcp_Only
+    Mqtt_WebSocket_Only
 }
 
 /// <summary>The stand-in hub is a folder, so the transport chosen does not change how it is reached.</summary>

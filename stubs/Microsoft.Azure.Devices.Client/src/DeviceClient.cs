@@ -38,7 +38,7 @@ public class DeviceClient : IDisposable, IAsyncDisposable
         _hubFolder = Path.Combine(root, hostName, deviceId);
     }
 
-    public uint OperationTimeoutInMilliseconds { get; set; } = 240000;
+    public uint OperationTimeoutInMilliseconds { get; set; }
 
     /// <summary>
     /// Parses "HostName=...;DeviceId=...;SharedAccessKey=..."; a string without one of them is refused.
