@@ -22,6 +22,7 @@ using Garlario.MAP.Common.Units.Guards;
 using Garlario.MAP.Contracts.Services.DependencyInjection;
 using Garlario.MAP.Contracts.Services.Logging;
 using Garlario.MAP.Services.Logging;
+using MessageBusTopics = Garlario.IoTClient.Common.Contracts.MessageTopicName;
 
 namespace Garlario.IoTClient.Core.IoTClient;
 
