@@ -39,7 +39,7 @@ public sealed class HostTests : IDisposable
         var common = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
         string[] created = [Path.Combine(common, "Garlario", "IoT-Client"), Path.Combine(common, "Garlario", "DataStore", "IoT-Client"),
             Path.Combine(common, "Garlario", "DataStore"), Path.Combine(common, "Garlario")];
-        created = created.Where(folder => !Directory.Exists(folder)).ToArray();
+        var existed = created.Select(Directory.Exists).ToArray();
         var startedAt = DateTime.Now.AddSeconds(-1);
         try
         {
@@ -58,7 +58,7 @@ public sealed class HostTests : IDisposable
         finally
         {
             // The two parents are removed only when nothing else (another test project) wrote into them.
-            foreach (var (folder, index) in created.Select((folder, index) => (folder, index)).Where(f => Directory.Exists(f.folder)))
+            foreach (var (folder, index) in created.Select((folder, index) => (folder, index)).Where(f => !existed[f.index] && Directory.Exists(f.folder)))
             {
                 if (index < 2 || !Directory.EnumerateFileSystemEntries(folder).Any())
                 {
