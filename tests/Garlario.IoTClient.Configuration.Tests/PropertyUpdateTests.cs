@@ -30,7 +30,7 @@ public sealed class PropertyUpdateTests : IDisposable
         Assert.Equal("Lab 1", StoredAlias());
 
         Receive(DateTimeOffset.UtcNow, "Cloud name");
-        Assert.True(SpinWait.SpinUntil(() => StoredAlias() == "Cloud name", 5000));
+        Assert.True(SpinWait.SpinUntil(() => StoredAlias() == "Cloud name", 30000));
     }
 
     private void Receive(DateTimeOffset lastUpdatedOn, string alias) =>

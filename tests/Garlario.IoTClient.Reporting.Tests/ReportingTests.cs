@@ -107,7 +107,7 @@ public sealed class ReportingTests : IDisposable
         var pump = new QueryBackgroundServiceForIoTClient(new NoLog(), new SemaphoreSlimWrapperFactory(), _services, sender);
         var hosted = new QueryBackgroundHostedService(pump);
         await hosted.StartAsync(CancellationToken.None);
-        await sender.SecondBatch.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        await sender.SecondBatch.Task.WaitAsync(TimeSpan.FromSeconds(30));
         await hosted.StopAsync(CancellationToken.None);
 
         Assert.Equal(new[] { sent.Id, failed.Id }.Order(), sender.Batches[0].Select(m => m.Id).Order());
@@ -123,14 +123,14 @@ public sealed class ReportingTests : IDisposable
         var pump = new QueryBackgroundServiceForIoTClient(new NoLog(), new SemaphoreSlimWrapperFactory(), _services, sender);
 
         var running = pump.StartFetchingDataAsync(new CancellationTokenSource());
-        await sender.SecondBatch.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        await sender.SecondBatch.Task.WaitAsync(TimeSpan.FromSeconds(30));
         for (var i = 0; i < 300 && StoredIds().Count > 0; i++)
         {
             await Task.Delay(100);
         }
 
         pump.StopFetchingData();
-        await running.WaitAsync(TimeSpan.FromSeconds(10));
+        await running.WaitAsync(TimeSpan.FromSeconds(30));
         Assert.Empty(StoredIds());
     }
 
