@@ -60,9 +60,13 @@ public sealed class HostTests : IDisposable
             // The two parents are removed only when nothing else (another test project) wrote into them.
             foreach (var (folder, index) in created.Select((folder, index) => (folder, index)).Where(f => !existed[f.index] && Directory.Exists(f.folder)))
             {
-                if (index < 2 || !Directory.EnumerateFileSystemEntries(folder).Any())
+                try
                 {
                     Directory.Delete(folder, index < 2);
+                }
+                catch (IOException)
+                {
+                    // Another test project wrote into it meanwhile: it stays.
                 }
             }
         }
