@@ -36,7 +36,7 @@ public sealed class TrustedInstrumentCertificate : IDisposable
 public class EthernetTests : IClassFixture<TrustedInstrumentCertificate>
 {
     private static readonly ConnectionId Expected = new("ETH", "GARLARIO", "TeControl", "20480", "SN-0042");
-    private readonly NoLog _log = new();
+    private readonly ILoggingChannelFactory _log = NullLogging.Factory;
     private readonly Listener _listener = new();
 
     [Fact]
@@ -168,17 +168,5 @@ public class EthernetTests : IClassFixture<TrustedInstrumentCertificate>
         public BlockingCollection<byte[]> Data { get; } = new();
         public void OnDataReceived(IPort sender, byte[] message, uint length) => Data.Add(message.Take((int)length).ToArray());
         public void OnExceptionOccurred(IPort sender, Exception exception) { }
-    }
-
-    /// <summary>The logging service is handed in by the program that loads the port; here it discards.</summary>
-    private sealed class NoLog : ILoggingChannelFactory, ILoggingChannel
-    {
-        public ILoggingChannel CreateChannel(Type type) => this;
-        public void Log(Func<string> messageProvider, Severity severity = Severity.Debug) { }
-        public void Log(Func<string> messageProvider, Action<IDataBuilder> dataProvider, Severity severity = Severity.Debug) { }
-        public void Log(Func<string> messageProvider, ActivityId activityId, Severity severity = Severity.Debug) { }
-        public void Log(Func<string> messageProvider, ActivityId activityId, Action<IDataBuilder> dataProvider, Severity severity = Severity.Debug) { }
-        public void LogException(Func<string> messageProvider, Exception exception) { }
-        public void Dispose() { }
     }
 }

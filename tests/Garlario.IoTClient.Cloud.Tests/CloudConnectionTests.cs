@@ -13,7 +13,6 @@ using Garlario.IoTClient.Core.Contracts.FileUploader;
 using Garlario.IoTClient.Core.Domain;
 using Garlario.IoTClient.Core.IoTHubClient;
 using Garlario.IoTClient.ReportingModule.Contracts;
-using Garlario.MAP.Contracts.Services.Logging;
 using CoreStatus = Garlario.IoTClient.Core.Contracts.ReportingStatus;
 using Uploader = Garlario.IoTClient.Core.BlobStorageFileUploader.BlobStorageFileUploader;
 
@@ -57,7 +56,7 @@ public sealed class CloudConnectionTests : IDisposable
             ["Configurations:CloudMaxMessageSizeInKb"] = maxMessageSizeInKb,
             ["Configurations:CloudOperationTimeoutInMs"] = "5000"
         }).Build();
-        var logging = new NullLoggingChannelFactory();
+        var logging = NullLogging.Factory;
         var settings = new ClientConfigurationProvider(logging, configuration, new WebProxyFactory(), Options.Create(new AppSettingsConfigurations()));
         return new IoTHubModule(logging, new DeviceClientWrapper(logging, settings), _bus, configuration);
     }
@@ -194,7 +193,7 @@ public sealed class CloudConnectionTests : IDisposable
         var file = Path.Combine(Path.GetDirectoryName(_hubFolder)!, "report.txt");
         File.WriteAllText(file, "file content");
 
-        var result = await new Uploader(new NullLoggingChannelFactory(), module).UploadFileAsync(file);
+        var result = await new Uploader(NullLogging.Factory, module).UploadFileAsync(file);
 
         Assert.Equal((Status.Uploaded, _host, "uploads", "report.txt"), (result.Status, result.Host, result.Path, result.Filename));
         Assert.Equal("file content", File.ReadAllText(Path.Combine(_hubFolder, "blobs", "uploads", "report.txt")));
@@ -206,7 +205,7 @@ public sealed class CloudConnectionTests : IDisposable
     public async Task UploadFile_FailureGivesAFailedResultInsteadOfThrowing()
     {
         var module = CreateModule();
-        var uploader = new Uploader(new NullLoggingChannelFactory(), module);
+        var uploader = new Uploader(NullLogging.Factory, module);
 
         // Not connected: the hub gives no upload information.
         Assert.Equal(Status.Failed, (await uploader.UploadFileAsync("/no/such/file.txt")).Status);
@@ -216,22 +215,5 @@ public sealed class CloudConnectionTests : IDisposable
         Assert.Equal(Status.Failed, (await uploader.UploadFileAsync(Path.Combine(_hubFolder, "missing.txt"))).Status);
         var completion = JsonDocument.Parse(File.ReadAllBytes(Assert.Single(Directory.GetFiles(Path.Combine(_hubFolder, "blobs", "notifications"))))).RootElement;
         Assert.False(completion.GetProperty("IsSuccess").GetBoolean());
-    }
-
-    private sealed class NullLoggingChannelFactory : ILoggingChannelFactory, ILoggingChannel
-    {
-        public ILoggingChannel CreateChannel(Type type) => this;
-
-        public void Log(Func<string> messageProvider, Severity severity = Severity.Debug) { }
-
-        public void Log(Func<string> messageProvider, Action<IDataBuilder> dataProvider, Severity severity = Severity.Debug) { }
-
-        public void Log(Func<string> messageProvider, ActivityId activityId, Severity severity = Severity.Debug) { }
-
-        public void Log(Func<string> messageProvider, ActivityId activityId, Action<IDataBuilder> dataProvider, Severity severity = Severity.Debug) { }
-
-        public void LogException(Func<string> messageProvider, Exception exception) { }
-
-        public void Dispose() { }
     }
 }

@@ -1,5 +1,4 @@
 using System.Reflection;
-using Grpc.Core;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Options;
@@ -13,7 +12,6 @@ using Garlario.IoTClient.Core.Configuration.MessageHandlers;
 using Garlario.IoTClient.Core.Configuration.Services;
 using Garlario.IoTClient.Core.Dal;
 using Garlario.IoTClient.Core.Dal.Repositories;
-using Garlario.MAP.Contracts.Services.Logging;
 using Stubs.Registry;
 
 namespace Garlario.IoTClient.Configuration.Tests;
@@ -64,30 +62,4 @@ public sealed class ConfigurationClient : IDisposable
         Context.Dispose();
         File.Delete(DatabaseFile);
     }
-}
-
-/// <summary>Logging factory whose channels drop every message.</summary>
-public class NullLogging : DispatchProxy
-{
-    public static ILoggingChannelFactory Factory => Create<ILoggingChannelFactory, NullLogging>();
-
-    protected override object? Invoke(MethodInfo? method, object?[]? args) =>
-        method?.Name == nameof(ILoggingChannelFactory.CreateChannel) ? Create<ILoggingChannel, NullLogging>() : null;
-}
-
-/// <summary>The call context of a direct call: only its cancellation token is read.</summary>
-public class CallContext(CancellationToken token) : ServerCallContext
-{
-    protected override string MethodCore => string.Empty;
-    protected override string HostCore => string.Empty;
-    protected override string PeerCore => string.Empty;
-    protected override DateTime DeadlineCore => DateTime.MaxValue;
-    protected override Metadata RequestHeadersCore => new();
-    protected override CancellationToken CancellationTokenCore => token;
-    protected override Metadata ResponseTrailersCore => new();
-    protected override Status StatusCore { get; set; }
-    protected override WriteOptions? WriteOptionsCore { get; set; }
-    protected override AuthContext AuthContextCore => new(null, new());
-    protected override ContextPropagationToken CreatePropagationTokenCore(ContextPropagationOptions? options) => throw new NotSupportedException();
-    protected override Task WriteResponseHeadersAsyncCore(Metadata responseHeaders) => Task.CompletedTask;
 }

@@ -3,7 +3,6 @@ using Garlario.IoTClient.Common.Contracts;
 using Garlario.IoTClient.Common.Services.Registry;
 using Garlario.MAP.Contracts.Services.Logging;
 using Garlario.MAP.Services.DependencyInjection.DryIoC;
-using Grpc.Core;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Stubs.Registry;
@@ -27,7 +26,7 @@ internal sealed class PluginContainer : IDisposable
             registration.RegisterAssembly(type.Assembly);
         }
 
-        registration.RegisterInstance<ILoggingChannelFactory>(DispatchProxy.Create<ILoggingChannelFactory, Silent>());
+        registration.RegisterInstance<ILoggingChannelFactory>(NullLogging.Factory);
         registration.RegisterInstance<IRegistryService>(registry);
         registration.RegisterInstance<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(settings).Build());
         Container = registration.CreateContainer();
@@ -44,28 +43,4 @@ internal sealed class PluginContainer : IDisposable
     public T Service<T>() => ActivatorUtilities.CreateInstance<T>(_container);
 
     public void Dispose() => _container.Dispose();
-
-    /// <summary>Logging channels that drop every message.</summary>
-    public class Silent : DispatchProxy
-    {
-        protected override object? Invoke(MethodInfo? method, object?[]? args) =>
-            method?.Name == nameof(ILoggingChannelFactory.CreateChannel) ? Create<ILoggingChannel, Silent>() : null;
-    }
-}
-
-/// <summary>The call context of a direct call: only its cancellation token is read.</summary>
-internal sealed class CallContext(CancellationToken token = default) : ServerCallContext
-{
-    protected override string MethodCore => string.Empty;
-    protected override string HostCore => string.Empty;
-    protected override string PeerCore => string.Empty;
-    protected override DateTime DeadlineCore => DateTime.MaxValue;
-    protected override Metadata RequestHeadersCore => new();
-    protected override CancellationToken CancellationTokenCore => token;
-    protected override Metadata ResponseTrailersCore => new();
-    protected override Status StatusCore { get; set; }
-    protected override WriteOptions? WriteOptionsCore { get; set; }
-    protected override AuthContext AuthContextCore => new(null, new());
-    protected override ContextPropagationToken CreatePropagationTokenCore(ContextPropagationOptions? options) => throw new NotSupportedException();
-    protected override Task WriteResponseHeadersAsyncCore(Metadata responseHeaders) => Task.CompletedTask;
 }

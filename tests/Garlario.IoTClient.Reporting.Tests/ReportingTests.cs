@@ -32,7 +32,7 @@ public sealed class ReportingTests : IDisposable
     {
         // Registered as 024 AddDatabase/AddServices do, on a temporary SQLite file, migrated as at startup.
         var services = new ServiceCollection();
-        services.AddSingleton<ILoggingChannelFactory>(new NoLog());
+        services.AddSingleton<ILoggingChannelFactory>(NullLogging.Factory);
         services.AddDbContext<ReportingDbContext>(o => o.UseSqlite("Data Source=" + Path.Combine(_folder, "reporting.db")));
         services.AddTransient<IReportingRepository, ReportingRepository>();
         services.AddSingleton<IReporting, ReportingModuleService>();
@@ -61,7 +61,7 @@ public sealed class ReportingTests : IDisposable
     [Fact]
     public async Task Report_over_grpc_answers_each_message()
     {
-        var service = new ReportingGrpcService(_services.GetRequiredService<IReporting>(), new NoLog());
+        var service = new ReportingGrpcService(_services.GetRequiredService<IReporting>(), NullLogging.Factory);
         var id = Guid.NewGuid().ToString();
         CoreReporting.ReportingMessage Grpc(string messageId) => new()
         {
@@ -104,7 +104,7 @@ public sealed class ReportingTests : IDisposable
         }
 
         var sender = new Sender(sent.Id);
-        var pump = new QueryBackgroundServiceForIoTClient(new NoLog(), new SemaphoreSlimWrapperFactory(), _services, sender);
+        var pump = new QueryBackgroundServiceForIoTClient(NullLogging.Factory, new SemaphoreSlimWrapperFactory(), _services, sender);
         var hosted = new QueryBackgroundHostedService(pump);
         await hosted.StartAsync(CancellationToken.None);
         await sender.SecondBatch.Task.WaitAsync(TimeSpan.FromSeconds(30));
@@ -120,7 +120,7 @@ public sealed class ReportingTests : IDisposable
         var message = Message(Priority.High);
         _services.GetRequiredService<IReporting>().Report(message);
         var sender = new Sender(message.Id) { ThrowFirst = true };
-        var pump = new QueryBackgroundServiceForIoTClient(new NoLog(), new SemaphoreSlimWrapperFactory(), _services, sender);
+        var pump = new QueryBackgroundServiceForIoTClient(NullLogging.Factory, new SemaphoreSlimWrapperFactory(), _services, sender);
 
         var running = pump.StartFetchingDataAsync(new CancellationTokenSource());
         await sender.SecondBatch.Task.WaitAsync(TimeSpan.FromSeconds(30));
@@ -135,7 +135,7 @@ public sealed class ReportingTests : IDisposable
     }
 
     private ReportingMessageHandler Handler(Hub hub, Uploader uploader) =>
-        new(new NoLog(), hub, uploader, new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+        new(NullLogging.Factory, hub, uploader, new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
         {
             ["ReportingMessage:DelayProcessRetryFailedMessages"] = "1",
             ["ReportingMessage:DaysThresholdToPurgeRetryFailedMessages"] = "1"
@@ -278,16 +278,5 @@ public sealed class ReportingTests : IDisposable
                 ? new FileUploaderResult(Garlario.IoTClient.Core.Contracts.FileUploader.Status.Failed, "", "", "")
                 : new FileUploaderResult(Garlario.IoTClient.Core.Contracts.FileUploader.Status.Success, "host", "container", "blob"));
         }
-    }
-
-    private sealed class NoLog : ILoggingChannelFactory, ILoggingChannel
-    {
-        public ILoggingChannel CreateChannel(Type type) => this;
-        public void Log(Func<string> messageProvider, Severity severity = Severity.Debug) { }
-        public void Log(Func<string> messageProvider, Action<IDataBuilder> dataProvider, Severity severity = Severity.Debug) { }
-        public void Log(Func<string> messageProvider, ActivityId activityId, Severity severity = Severity.Debug) { }
-        public void Log(Func<string> messageProvider, ActivityId activityId, Action<IDataBuilder> dataProvider, Severity severity = Severity.Debug) { }
-        public void LogException(Func<string> messageProvider, Exception exception) { }
-        public void Dispose() { }
     }
 }

@@ -1,7 +1,7 @@
 using System.Reflection;
 using Garlario.MAP.Contracts.Services.Logging;
 
-namespace Garlario.IoTClient.Core.Tests;
+namespace Garlario.Tests.Shared;
 
 /// <summary>Logging factory whose channels drop every message.</summary>
 public class NullLogging : DispatchProxy
