@@ -7,6 +7,7 @@ using DryIoc.Microsoft.DependencyInjection;
 using Garlario.IoTClient.Common.Contracts;
 using Garlario.IoTClient.Core.Configuration;
 using Garlario.IoTClient.Core.Configuration.CustomConfigurations;
+using Garlario.IoTClient.Core.Configuration.GrpcServices;
 using Garlario.IoTClient.Core.Dal;
 using Garlario.IoTClient.Core.IoTClient;
 using Garlario.IoTClient.Core.IoTClient.Bootstrapper;
@@ -125,6 +126,9 @@ public sealed class HostTests : IDisposable
         Assert.Equal(pluginFolders, plugins.Count);
         using var scope = app.Services.CreateScope();
         Assert.All(pluginServiceTypes, type => Assert.NotNull(scope.ServiceProvider.GetRequiredService(type)));
+        // Activated as gRPC's default activator does; the version lookup runs through the msi.dll stand-in in the output.
+        var configurationGrpcService = ActivatorUtilities.GetServiceOrCreateInstance<ConfigurationGrpcService>(scope.ServiceProvider);
+        Assert.Equal(string.Empty, (await configurationGrpcService.GetConfigurations(new CoreConfiguration.Empty(), null!)).IotClientVersion);
         await app.StopAsync();
     }
 
