@@ -2,6 +2,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using Grpc.Core;
+using Garlario.IoTClient.Core.Dal.Repositories;
 using Garlario.IoTClient.Core.Domain;
 using Garlario.IoTClient.ReportingModule.Contracts;
 using Api = CoreConfiguration;
@@ -100,9 +101,21 @@ public sealed class ConfigurationTests : IDisposable
     [Fact]
     public async Task GetConnectionStatusStreamsTheRegisteredCloudAndInternetFlags()
     {
-        Assert.Equal((false, false, false), await FirstStatus());
+        await _client.Grpc.SaveRegistrationData(new Api.RegistrationData { Platform = "Fluent", SerialNumber = "SN-1.2", Size = 2 }, null!);
+        using var cancellation = new CancellationTokenSource(TimeSpan.FromSeconds(30));
+        var writer = new StatusWriter(cancellation, 2);
+        var stream = _client.Grpc.GetConnectionStatus(new Api.Empty(), writer, new CallContext(cancellation.Token));
+        await writer.FirstWritten.Task;
 
-        await _client.Service.SaveConnectionStringAsync("HostName=hub;DeviceId=Fluent-SN-1.2;SharedAccessKey=a2V5");
+        // Register stores the connection string in its own scope; the open stream's next round shows it.
+        await using (var registerScope = _client.NewContext())
+        {
+            await new ConfigurationRepository(registerScope, NullLogging.Factory).SaveConnectionStringAsync("HostName=hub;DeviceId=Fluent-SN-1.2;SharedAccessKey=a2V5");
+        }
+
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => stream);
+        Assert.Equal([(false, false, false), (true, false, false)], writer.Messages.Select(m => (m.IsRegistered, m.IsConnectedToGarlarioCloud, m.IsConnectedToInternet)));
+
         _client.Bus.Publish("CloudConnectionStatus", CloudConnectionStatus.Connected);
         Assert.Equal((true, true, true), await FirstStatus());
 
@@ -113,9 +126,9 @@ public sealed class ConfigurationTests : IDisposable
     private async Task<(bool, bool, bool)> FirstStatus()
     {
         using var cancellation = new CancellationTokenSource();
-        var writer = new FirstMessageWriter(cancellation);
+        var writer = new StatusWriter(cancellation, 1);
         await Assert.ThrowsAnyAsync<OperationCanceledException>(() => _client.Grpc.GetConnectionStatus(new Api.Empty(), writer, new CallContext(cancellation.Token)));
-        var status = writer.Message!;
+        var status = writer.Messages[0];
         return (status.IsRegistered, status.IsConnectedToGarlarioCloud, status.IsConnectedToInternet);
     }
 
@@ -127,17 +140,23 @@ public sealed class ConfigurationTests : IDisposable
         Assert.Equal("ShutdownIoTClient", Assert.Single(_client.Published).Topic);
     }
 
-    /// <summary>Keeps the first status and then ends the call, as a client closing the stream.</summary>
-    private sealed class FirstMessageWriter(CancellationTokenSource cancellation) : IServerStreamWriter<Api.ConnectionStatusMessage>
+    /// <summary>Keeps the first <paramref name="count"/> statuses and then ends the call, as a client closing the stream.</summary>
+    private sealed class StatusWriter(CancellationTokenSource cancellation, int count) : IServerStreamWriter<Api.ConnectionStatusMessage>
     {
-        public Api.ConnectionStatusMessage? Message { get; private set; }
+        public readonly List<Api.ConnectionStatusMessage> Messages = new();
+        public readonly TaskCompletionSource FirstWritten = new(TaskCreationOptions.RunContinuationsAsynchronously);
 
         public WriteOptions? WriteOptions { get; set; }
 
         public Task WriteAsync(Api.ConnectionStatusMessage message)
         {
-            Message ??= message;
-            cancellation.Cancel();
+            Messages.Add(message);
+            FirstWritten.TrySetResult();
+            if (Messages.Count == count)
+            {
+                cancellation.Cancel();
+            }
+
             return Task.CompletedTask;
         }
     }

@@ -32,8 +32,9 @@ public class ConfigurationRepository : BaseRepository, IConfigurationRepository
     /// found, a default <see cref="Configuration"/> object is returned.</returns>
     public Configuration GetConfiguration()
     {
-        // The store holds at most one configuration row; only the first is read.
-        var configuration = DbContext.Configurations.FirstOrDefault();
+        // The store holds at most one configuration row; only the first is read, untracked, so each call sees
+        // what other scopes stored since.
+        var configuration = DbContext.Configurations.AsNoTracking().FirstOrDefault();
 
         // An empty database yields an unsaved default object, so callers never get null.
         if (configuration is null)
