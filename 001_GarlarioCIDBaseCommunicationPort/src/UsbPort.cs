@@ -193,9 +193,6 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
             for (byte n = 0; n < interfaceDescriptor.numEndpoints; n++)
             {
                 var pipeInformation = _usbInterface.QueryPipe(n);
-                // Holds the max packet size of the last endpoint queried, whatever its type, so
-                // Write2 checks against that value.
-                _pipeAlignment = pipeInformation.maximumPacketSize;
                 if (pipeInformation.pipeType == UnsafeNativeMethods.PipeType.Bulk)
                 {
                     // Bit 7 of the endpoint address marks direction: set means IN (device to
@@ -207,6 +204,9 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
                     else
                     {
                         _outPipe = pipeInformation.pipeId;
+                        // Holds the max packet size of the bulk out endpoint, which Write2 checks
+                        // against.
+                        _pipeAlignment = pipeInformation.maximumPacketSize;
                     }
                 }
                 else
@@ -248,6 +248,11 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
             // max packet size would need a zero-length packet, so it is refused here. Example:
             // with 64-byte packets, 128 bytes throws and 130 bytes is sent. A size of zero also
             // throws, since 0 % n == 0.
+            if (_pipeAlignment == 0)
+            {
+                throw new UsbPortException("The port has not been initialized correctly");
+            }
+
             if (data.Size % _pipeAlignment == 0)
             {
                 throw new UsbPortException("Cannot send aligned packages in bulk mode");
