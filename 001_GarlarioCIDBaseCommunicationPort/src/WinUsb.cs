@@ -112,6 +112,7 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
           _loggingChannel.Log("Failed to open port", x => x.Add(e), Severity.Error);
 
           UsbDevice?.Dispose();
+          _usbDevice = null;
           
           throw new PortException(PortException.ErrorCode.OpenFailed, e);
         }
@@ -429,6 +430,8 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
 
       if (disposeManagedResources)
       {
+        if (_isOpen)
+          Close();
         if (UsbDevice != null)
         {
           UsbDevice.Dispose();
