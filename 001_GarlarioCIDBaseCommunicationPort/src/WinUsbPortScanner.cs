@@ -57,9 +57,11 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
     {
       if (_portListener != portListener)
         return;
-      _usbPortListener.Stop();
       lock (_listenerSynchObject)
+      {
+        _usbPortListener?.Stop();
         _portListener = null;
+      }
     }
 
     /// <summary>
@@ -71,7 +73,12 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
       using (new ActivityBlock(activityId, "MAP Base - Communication - WinUsbDescriptor"))
       {
         ScanDevices();
-        _usbPortListener = new UsbPortListener(ScanDevices);
+        lock (_listenerSynchObject)
+        {
+          if (_portListener == null)
+            return;
+          _usbPortListener = new UsbPortListener(ScanDevices);
+        }
         _usbPortListener.Run();
       }
     }
@@ -119,11 +126,11 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
             {
               _loggingChannel.Log("Closing disconnected USB port",
                 x => x.Add("USBDeviceId", port.Id), Severity.Informational);
-              // Close fires PortClosed, which calls ScanDevices again. The lock can be entered
-              // again on the same thread, and the handlers are removed only after Close.
-              port.Close();
+              // Close fires PortClosed, which would call ScanDevices again. The handlers are
+              // removed before Close, so its own PortClosed does not start a rescan.
               port.PortOpened -= OnPortStateChanged;
               port.PortClosed -= OnPortStateChanged;
+              port.Close();
               lock (_instanceList)
                 _instanceList.Remove(port);
               _portListener?.OnConnectionLost(port, id);
