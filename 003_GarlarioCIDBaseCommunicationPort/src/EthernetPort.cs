@@ -241,8 +241,9 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet
             }
             if (disposeManagedResources)
             {
-                _cancellationTokenSource.Dispose();
+                _cancellationTokenSource.Cancel();
                 _socket?.Dispose();
+                _cancellationTokenSource.Dispose();
             }
 
             _disposed = true;
