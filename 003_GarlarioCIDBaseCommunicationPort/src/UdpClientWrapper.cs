@@ -33,9 +33,17 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet
         /// </returns>
         public virtual byte[] Receive(IPEndPoint remoteEP)
         {
-            // remoteEP is passed by value, so the sender address that UdpClient writes back
-            // through ref is lost to the caller. The call blocks until a datagram arrives.
-            return this._udpClient.Receive(ref remoteEP);
+            // The sender address that UdpClient writes back through ref is copied into
+            // remoteEP for the caller. The call blocks until a datagram arrives.
+            IPEndPoint source = remoteEP;
+            byte[] data = this._udpClient.Receive(ref source);
+            if (remoteEP != null && source != null)
+            {
+                remoteEP.Address = source.Address;
+                remoteEP.Port = source.Port;
+            }
+
+            return data;
         }
     }
 }
