@@ -29,7 +29,7 @@ namespace Garlario.MAP.Contracts.Services.Cryptography
         /// <inheritdoc />
         public override string ToString()
         {
-            return Key;
+            return GetType().Name;
         }
 
         /// <inheritdoc />

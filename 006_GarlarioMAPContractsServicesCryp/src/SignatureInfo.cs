@@ -74,7 +74,7 @@ namespace Garlario.MAP.Contracts.Services.Cryptography
         {
             var builder = new StringBuilder();
             // The invariant culture keeps the TimeStamp text the same on every machine. Signature
-            // is left out, and PublicKey prints its full key string through KeyBase.ToString.
+            // is left out, and PublicKey prints only its type name through KeyBase.ToString.
             builder.Append(FormattableString.Invariant(
                 $"SigningType: {SigningType}, TimeStamp: {TimeStamp}, UserID: {UserId}, PublicKey: {PublicKey}"));
 
