@@ -31,13 +31,13 @@ namespace Garlario.CID.API.Shared.Configuration
         public List<ArcChannelConfiguration> Channels { get; set; }
 
         /// <summary>
-        /// The copy gets its own channel list, with each channel cloned as well. Channels must not
-        /// be null, or Select throws.
+        /// The copy gets its own channel list, with each channel cloned as well. A null channel
+        /// list stays null in the copy.
         /// </summary>
         public object Clone()
         {
             var e = (ArcValveControllerConfiguration)MemberwiseClone();
-            e.Channels = Channels.Select(c => c.Clone()).Cast<ArcChannelConfiguration>().ToList();
+            e.Channels = Channels?.Select(c => c.Clone()).Cast<ArcChannelConfiguration>().ToList();
             return e;
         }
     }
