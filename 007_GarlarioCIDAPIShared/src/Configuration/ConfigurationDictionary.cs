@@ -12,7 +12,7 @@ namespace Garlario.CID.API.Shared.Configuration
 
     /// <summary>
     /// Maps identifiers to configurations and keeps a ConfigurationInfo per key beside them. Every
-    /// write path except the indexer setter updates both maps.
+    /// write path keeps both maps in step.
     /// </summary>
     [Serializable]
     public class ConfigurationDictionary: IConfigurationDictionary
@@ -93,8 +93,7 @@ namespace Garlario.CID.API.Shared.Configuration
         /// <inheritdoc/>
         public ConfigurationInfo GetConfigurationInfo(AvailableID configurationID)
         {
-            // Throws for any key added only through the indexer setter, since that path stores no
-            // info.
+            // Throws for any key that has no stored info.
             if (!_configurationInfos.ContainsKey(configurationID))
             {
                 throw new ArgumentException("The information whether " + configurationID + " is simultated or not could not be found.");
@@ -196,11 +195,14 @@ namespace Garlario.CID.API.Shared.Configuration
             {
                 return _items[key];
             }
-            // Writes only the configuration map. A new key set here has no ConfigurationInfo, so
-            // WriteXml later throws for it.
+            // A new key set here gets a default ConfigurationInfo. An existing key keeps its info.
             set
             {
                 _items[key] = value;
+                if (!_configurationInfos.ContainsKey(key))
+                {
+                    _configurationInfos[key] = new ConfigurationInfo(key, false, -1);
+                }
             }
         }
 
@@ -403,6 +405,11 @@ namespace Garlario.CID.API.Shared.Configuration
                 }
             }
             
+            if (reader.NodeType == XmlNodeType.EndElement && reader.Name.Equals("ConfigurationDictionary"))
+            {
+                reader.ReadEndElement();
+            }
+
             // The entries that did load stay in the dictionary even when this exception is thrown.
             if (failedElements.Count > 0)
             {
