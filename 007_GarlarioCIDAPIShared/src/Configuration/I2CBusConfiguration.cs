@@ -31,10 +31,11 @@ namespace Garlario.CID.API.Shared.Configuration
 
         public object Clone()
         {
-            // MemberwiseClone shares the Addresses list and CanIdentifier with the original, so
-            // adding an address to the clone also changes the source. Only IdSuffix gets a new
-            // instance.
+            // MemberwiseClone shares CanIdentifier with the original. The Addresses list and
+            // IdSuffix get new instances.
             I2CBusConfiguration clone = (I2CBusConfiguration)this.MemberwiseClone();
+            if (Addresses != null)
+            { clone.Addresses = new List<byte>(Addresses); }
             if (IdSuffix != null)
             { clone.IdSuffix = new AvailableID((string)(IdSuffix)); }
 
