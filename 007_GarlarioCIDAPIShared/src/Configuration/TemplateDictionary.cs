@@ -187,7 +187,14 @@ namespace Garlario.CID.API.Shared.Configuration
     /// </summary>
     public void ReadXml(XmlReader reader)
     {
-      reader.ReadToFollowing("Configuration");
+      reader.MoveToContent();
+      var isEmptyWrapper = reader.IsEmptyElement;
+      reader.ReadStartElement();
+      if (isEmptyWrapper)
+      {
+        return;
+      }
+
       while (reader.NodeType != XmlNodeType.EndElement && !reader.IsEmptyElement)
       {
         var type = reader.GetAttribute("Type");
@@ -225,6 +232,11 @@ namespace Garlario.CID.API.Shared.Configuration
         // the configuration's own IdSuffix, so the two suffixes can differ.
         config.CanIdentifier = idSuffix;
         Add(config.IdSuffix, config, isSimulated, templateVersion);
+      }
+
+      if (reader.NodeType == XmlNodeType.EndElement)
+      {
+        reader.ReadEndElement();
       }
     }
 
