@@ -39,10 +39,11 @@ namespace Garlario.CID.API.Shared.TimeService
         }
 
         /// <summary>
-        /// There is nothing to release here; a DispatcherTimer only needs Stop.
+        /// A DispatcherTimer holds nothing to release; stopping it lets the dispatcher drop it.
         /// </summary>
         public void Dispose()
         {
+            _dispatcherTimer.Stop();
         }
 
         private void OnTick(object sender, EventArgs e)
