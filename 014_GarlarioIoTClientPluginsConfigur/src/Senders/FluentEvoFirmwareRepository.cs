@@ -81,6 +81,11 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.FluentEvo.Senders
             using var streamResults = new StreamWriter(stream);
             var serialize = new JsonSerializer { Formatting = Formatting.Indented };
             serialize.Serialize(streamResults, currentFiles);
+            _previouslySentFilesWithLastChangedTime.Clear();
+            foreach (var file in currentFiles)
+            {
+                _previouslySentFilesWithLastChangedTime[file.Key] = file.Value;
+            }
         }
     }
 }
