@@ -29,11 +29,11 @@ public class CloudModuleHostedService : IHostedService
 
     public Task StopAsync(CancellationToken cancellationToken)
     {
-        // The same applies to disconnecting: the host's stop does not wait for
+        // Unlike connecting, the inner task is unwrapped so the host's stop waits for
         // DisconnectFromCloudAsync to finish.
         return Task.Factory.StartNew(async () =>
         {
             await _cloudModule.DisconnectFromCloudAsync();
-        }, cancellationToken, TaskCreationOptions.None, TaskScheduler.Default);
+        }, cancellationToken, TaskCreationOptions.None, TaskScheduler.Default).Unwrap();
     }
 }
