@@ -82,13 +82,15 @@ public class DeviceClientWrapper : IDeviceClientWrapper
                 // The message check depends on the socket exception sitting two InnerException
                 // levels below the communication exception.
                 var socketException = e.InnerException?.InnerException;
-                // Other communication failures fall through and are reported as connected, so true
-                // does not prove the open succeeded.
+                // Other communication failures are rethrown and reported by the outer handler as a
+                // failed connection.
                 if (socketException != null && socketException.Message.StartsWith("No such host is known.", StringComparison.InvariantCulture))
                 {
                     _loggingChannel.Log(() => "Configured proxy settings are invalid! Connection attempt to cloud failed!", Severity.Error);
                     return false;
                 }
+
+                throw;
             }
 
             _loggingChannel.Log(() => "Connection to cloud established.");
@@ -184,17 +186,15 @@ public class DeviceClientWrapper : IDeviceClientWrapper
         }
     }
 
-    public Task CompleteAsync(Message message)
+    public async Task CompleteAsync(Message message)
     {
         if (AzureDeviceClient != null)
         {
-            // The try only catches synchronous exceptions, because the returned task is not
-            // awaited.
+            // The returned task is awaited, so the try also catches a failed completion.
             try
             {
-                // Not awaited, so a failed completion is not caught here and the success log does
-                // not confirm it.
-                AzureDeviceClient.CompleteAsync(message);
+                // Awaited, so the success log is only written after the completion succeeded.
+                await AzureDeviceClient.CompleteAsync(message);
                 _loggingChannel.Log(() => "Successfully called CompleteAsync for C2D message", Severity.Debug);
             }
             catch (Exception exception)
@@ -206,8 +206,6 @@ public class DeviceClientWrapper : IDeviceClientWrapper
         {
             _loggingChannel.Log(() => "CompleteAsync not possible, DeviceClient is null.");
         }
-
-        return Task.CompletedTask;
     }
 
     /// <summary>
