@@ -309,8 +309,10 @@ public class IoTHubModule : IIoTHubModule
     private async Task<List<ReportResult>> SendSplittedListOfMessagesAsync(ICollection<ReportingMessage> messagesToSend)
     {
         // Integer division; with 5 messages the first half gets 2 and the second 3. A single
-        // message that is still too large gives an empty first half, which SendMessageAsync
-        // rejects with ArgumentException.
+        // message that is still too large cannot be split and is reported as failed.
+        if (messagesToSend.Count < 2)
+            return CreateReportResults(messagesToSend, ReportingStatus.Failed);
+
         var messagesAmount = messagesToSend.Count / 2;
 
         var firstHalf = messagesToSend.Take(messagesAmount).ToList();
