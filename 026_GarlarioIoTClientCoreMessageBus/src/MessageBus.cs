@@ -25,8 +25,8 @@ namespace Garlario.IoTClient.Core.MessageBus
 
                 // A topic keeps at most one handler per target type: subscribing again from an
                 // object of the same class replaces the earlier handler. A static method handler
-                // has a null Target, so this line throws.
-                var sameHandler = handlers.FirstOrDefault(d => d.Target.GetType() == handler.Target.GetType());
+                // has a null Target and is never replaced this way.
+                var sameHandler = handlers.FirstOrDefault(d => d.Target != null && handler.Target != null && d.Target.GetType() == handler.Target.GetType());
                 if (sameHandler != null)
                 {
                     handlers.Remove(sameHandler);
@@ -59,10 +59,9 @@ namespace Garlario.IoTClient.Core.MessageBus
                     return;
                 }
 
-                // Handlers run synchronously while the lock is held; a handler that subscribes or
-                // unsubscribes on the same topic modifies the list being enumerated, and the loop
-                // throws.
-                foreach (var handler in handlers)
+                // Handlers run synchronously while the lock is held; they are enumerated from a
+                // snapshot, so a handler may subscribe or unsubscribe on the same topic.
+                foreach (var handler in handlers.ToList())
                 {
                     handler(message);
                 }
