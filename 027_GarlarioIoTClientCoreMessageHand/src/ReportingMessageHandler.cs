@@ -94,7 +94,15 @@ public class ReportingMessageHandler : IMessagesSender, IDisposable
     {
         while (!cancellationToken.IsCancellationRequested)
         {
-            await RetryFailedFileMessagesAsync(cancellationToken);
+            try
+            {
+                await RetryFailedFileMessagesAsync(cancellationToken);
+            }
+            catch (Exception ex) when (ex is not OperationCanceledException)
+            {
+                _loggingChannel.Log(() => $"Processing of retrying of failed messages threw: {ex}", Severity.Error);
+            }
+
             await Task.Delay(TimeSpan.FromSeconds(_delayProcessRetryFailedMessagesInSeconds), cancellationToken);
         }
     }
@@ -103,7 +111,15 @@ public class ReportingMessageHandler : IMessagesSender, IDisposable
     {
         while (!cancellationToken.IsCancellationRequested)
         {
-            await ProcessNextPendingFileMessageAsync();
+            try
+            {
+                await ProcessNextPendingFileMessageAsync();
+            }
+            catch (Exception ex) when (ex is not OperationCanceledException)
+            {
+                _loggingChannel.Log(() => $"Processing of pending file messages threw: {ex}", Severity.Error);
+            }
+
             await Task.Delay(TimeSpan.FromMilliseconds(DelayProcessNextFileMessageInMilliseconds), cancellationToken);
         }
     }
@@ -363,8 +379,15 @@ public class ReportingMessageHandler : IMessagesSender, IDisposable
         messagesToPublish.AddRange(purgedMessages!);
         messagesToPublish.AddRange(completedMessages!);
 
-        PurgedFileMessages.Clear();
-        CompletedFileMessages.Clear();
+        foreach (ReportingMessage pm in purgedConcurrentMessages)
+        {
+            PurgedFileMessages.Remove(pm);
+        }
+
+        foreach (ReportingMessage cm in completedConcurrentMessages)
+        {
+            CompletedFileMessages.Remove(cm);
+        }
 
         _loggingChannel.Log(() =>
             $"Total no of completed {completedMessages.Count} & purged {purgedMessages.Count} messages sent back");
