@@ -89,7 +89,7 @@ internal class DriverManager : IDriverManager
                     product.Modules.Add(driver);
                 }
             }
-            catch(Exception e)
+            catch(System.Exception e)
             {
                 _loggingChannel.LogException(() => "Exception in FindAndAttachDrivers!", e);
             }
@@ -201,7 +201,7 @@ internal class DriverManager : IDriverManager
                 }
             }
         }
-        catch(Exception e)
+        catch(System.Exception e)
         {
             _loggingChannel.LogException(() => $"Driver with Registry Key: {key} with iniPath: {iniPath} couldn't be added", e);
         }
@@ -264,7 +264,7 @@ internal class DriverManager : IDriverManager
             keyValue = subKey.GetValue(path);
             subKey.Close();
         }
-        catch (Exception ex)
+        catch (System.Exception ex)
         {
             _loggingChannel.LogException(() => $"Registry Key: {key} not found", ex);
         }
