@@ -53,6 +53,8 @@ namespace Garlario.MAP.Common.Units
 
         public static bool operator ==(Weight a, Weight b)
         {
+            if (ReferenceEquals(a, b)) return true;
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null)) return false;
             // The difference is converted to float through the implicit operator before the
             // inclusive Epsilon test.
             return Math.Abs((float)(a - b))  <= Epsilon;
