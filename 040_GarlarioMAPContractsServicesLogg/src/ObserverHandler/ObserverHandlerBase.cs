@@ -44,20 +44,16 @@ namespace Garlario.MAP.Contracts.Services.Logging.ObserverHandler
 
         public void AddObserver(TObserver target, TimeSpan notificationTimeout, NotifyObserver<TSubject> closure)
         {
-            // The registration is keyed on the delegate's Target, not on the target argument, so
-            // removing by observer matches only when the closure was bound to that observer.
-            AddObserver(closure.Target, notificationTimeout, closure, data => true);
+            // The registration is keyed on the target argument, so removing by observer matches
+            // the observer it was registered with.
+            AddObserver((object)target, notificationTimeout, closure, data => true);
         }
 
         public void AddObserver(TObserver target, TimeSpan notificationTimeout, NotifyObserver<TSubject> closure, Predicate<TSubject> filter)
         {
-            AddObserver(closure.Target, notificationTimeout, closure, filter);
+            AddObserver((object)target, notificationTimeout, closure, filter);
         }
 
-        /// <summary>
-        /// A static method as closure has a null Target, which makes the Target.Equals calls in the
-        /// counting and removal methods throw.
-        /// </summary>
         public void AddObserver(NotifyObserver<TSubject> closure, TimeSpan notificationTimeout)
         {
             AddObserver(closure.Target, notificationTimeout, closure, data => true);
@@ -89,7 +85,7 @@ namespace Garlario.MAP.Contracts.Services.Logging.ObserverHandler
         public int ObserverRegistrationCount(TObserver target)
         {
             lock (_observerLock) {
-                return Observers.Count(o => o.Target.Equals(target));
+                return Observers.Count(o => Equals(o.Target, target));
             }
         }
 
@@ -105,7 +101,7 @@ namespace Garlario.MAP.Contracts.Services.Logging.ObserverHandler
             lock (_observerLock) {
                 // Removal builds a new bag from the survivors, because ConcurrentBag cannot remove
                 // a chosen item; notifications that captured the old bag keep iterating it.
-                Observers = new ConcurrentBag<ObserverInfoContainerBase<TSubject>>(Observers.Where(o => !o.Target.Equals(target)));
+                Observers = new ConcurrentBag<ObserverInfoContainerBase<TSubject>>(Observers.Where(o => !Equals(o.Target, target)));
             }
         }
 
