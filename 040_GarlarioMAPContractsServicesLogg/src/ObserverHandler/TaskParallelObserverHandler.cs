@@ -72,7 +72,14 @@ namespace Garlario.MAP.Contracts.Services.Logging.ObserverHandler
 
             // Wait returns after the timeout even if tasks are still running; the outcome is
             // checked afterwards by IsCompleted.
-            Task.WhenAll(taskInfo.WaitTasks.Select(t => t.NotificationTask).ToArray()).Wait(taskInfo.Timeout);
+            try
+            {
+                Task.WhenAll(taskInfo.WaitTasks.Select(t => t.NotificationTask).ToArray()).Wait(taskInfo.Timeout);
+            }
+            catch (AggregateException)
+            {
+                // Failed tasks are reported later by HandleTaskExceptions.
+            }
         }
 
         /// <summary>
