@@ -132,6 +132,13 @@ namespace Garlario.MAP.Services.Logging.Client.Channel
 
         private void WriteException(string key, Exception exception, IDictionary<string, string> dataAttributes)
         {
+            var aggregateException = exception as AggregateException;
+            if (aggregateException != null)
+            {
+                WriteException(key, aggregateException, dataAttributes);
+                return;
+            }
+
             _writer.WriteStartElement(key);
             _writer.WriteAttributeString(TypeAttributeName, exception.GetType().FullName);
 
