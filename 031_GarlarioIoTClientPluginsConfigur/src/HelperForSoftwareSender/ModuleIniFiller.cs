@@ -71,7 +71,7 @@ internal class ModuleIniFiller : IModuleIniFiller
 
             name = _w32Tools.GetString("Module", "Module", "", ini);
         }
-        catch (Exception e)
+        catch (System.Exception e)
         {
             _loggingChannel.LogException(() => $"Driver with {exeFile} with iniPath: {iniPath} Module name couldn't be read", e);
         }

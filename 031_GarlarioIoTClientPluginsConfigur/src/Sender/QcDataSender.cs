@@ -81,7 +81,7 @@ internal class QcDataSender : IQcDataSender
                 _loggingChannel.Log(() => "QC Data published to bus : " + fileToProcess.Name, Severity.Warning);
                 File.Move(fileToProcess.FullName, archiveFilePath);
             }
-            catch (Exception exc)
+            catch (System.Exception exc)
             {
                 // A failure in reading, publishing or moving skips only this file; the loop goes
                 // on with the rest.
@@ -155,7 +155,7 @@ internal class QcDataSender : IQcDataSender
 
             return config;
         }
-        catch (Exception ex)
+        catch (System.Exception ex)
         {
             _loggingChannel.LogException(() => "Exception during load of optional config file.", ex);
             return null;
