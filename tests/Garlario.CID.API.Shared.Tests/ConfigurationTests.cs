@@ -26,11 +26,13 @@ public class ConfigurationTests
         var dictionary = new ConfigurationDictionary(new CidApiSharedConfigurationTypeResolver(), "INSTR:X,7");
         dictionary.Add("INSTR:X,7/TECONTROL:1", control, new ConfigurationInfo("INSTR:X,7/TECONTROL:1", true, 3));
         dictionary.Add("INSTR:X,7/MODULE:5", new EmptyConfiguration { IdSuffix = "MODULE:5" });
+        dictionary["INSTR:X,7/MODULE:6"] = new EmptyConfiguration { IdSuffix = "MODULE:6" };
 
         var read = Read(Write(dictionary));
 
         Assert.Equal(new AvailableID("INSTR:X,7"), read.Prefix);
-        Assert.Equal(2, read.Count);
+        Assert.Equal(3, read.Count);
+        Assert.False(read.GetConfigurationInfo("INSTR:X,7/MODULE:6").IsSimulated);
         var readControl = Assert.IsType<TeControlConfigConfiguration>(read["INSTR:X,7/TECONTROL:1"]);
         Assert.Equal("2.1", readControl.FirmwareVersion);
         Assert.Equal(42u, readControl.PartNumber);
@@ -63,6 +65,33 @@ public class ConfigurationTests
         Assert.Equal("No.Such.Configuration", entry.TypeName);
         Assert.Equal("MODULE:1", entry.Id);
         Assert.Equal(new[] { new AvailableID("P/MODULE:2") }, target.Keys);
+    }
+
+    [Fact]
+    public void Template_dictionary_reads_back_what_it_wrote_also_when_empty()
+    {
+        static TemplateDictionary ReadBack(TemplateDictionary written)
+        {
+            var text = new StringWriter();
+            using (var writer = XmlWriter.Create(text))
+            {
+                writer.WriteStartElement("TemplateDictionary");
+                written.WriteXml(writer);
+                writer.WriteEndElement();
+            }
+
+            var read = new TemplateDictionary(new CidApiSharedConfigurationTypeResolver());
+            // Bounded, since a read that finds no Configuration element must not loop for ever.
+            Assert.True(Task.Run(() => read.ReadXml(XmlReader.Create(new StringReader(text.ToString())))).Wait(TimeSpan.FromSeconds(10)));
+            return read;
+        }
+
+        var template = new TemplateDictionary(new CidApiSharedConfigurationTypeResolver(), "P");
+        template.Add("MODULE:1", new EmptyConfiguration { IdSuffix = "MODULE:1", CanIdentifier = "CAN:3" }, true, 2);
+
+        var info = Assert.Single(ReadBack(template).GetConfigurationInfos());
+        Assert.Equal((new AvailableID("MODULE:1"), true, 2), (info.ConfigurationID, info.IsSimulated, info.TemplateVersion));
+        Assert.Empty(ReadBack(new TemplateDictionary(new CidApiSharedConfigurationTypeResolver(), "P")).Values);
     }
 
     [Fact]
