@@ -4,7 +4,11 @@ public class MessageBusTests
 {
     private readonly List<object> _received = new();
 
+    private static readonly List<object> StaticallyReceived = new();
+
     private void Handle(object message) => _received.Add(message);
+
+    private static void HandleStatically(object message) => StaticallyReceived.Add(message);
 
     [Fact]
     public void PublishReachesSubscribersUntilTheTopicIsUnsubscribed()
@@ -24,6 +28,26 @@ public class MessageBusTests
         // The second subscriber of the same class replaced the first one on that topic.
         Assert.Equal(new object[] { "third" }, _received);
         Assert.Equal(new object[] { "first" }, other._received);
+    }
+
+    [Fact]
+    public void AStaticHandlerJoinsATopicAndAHandlerMaySubscribeWhilePublishing()
+    {
+        var bus = new MessageBus.MessageBus();
+        var later = new MessageBusTests();
+        bus.Subscribe("Start", message =>
+        {
+            _received.Add(message);
+            bus.Subscribe("Start", later.Handle);
+        });
+        bus.Subscribe("Start", HandleStatically);
+
+        bus.Publish("Start", "first");
+        bus.Publish("Start", "second");
+
+        Assert.Equal(new object[] { "first", "second" }, _received);
+        Assert.Equal(new object[] { "second" }, later._received);
+        Assert.Equal(new object[] { "first", "second" }, StaticallyReceived);
     }
 
     [Fact]
