@@ -161,6 +161,11 @@ public sealed class CloudConnectionTests : IDisposable
         Assert.Equal(3, sent.Length);
         Assert.Equal(messages.Select(m => m.Id),
             sent.Select(s => Assert.Single(Body(s).GetProperty("Payload").EnumerateArray().ToArray()).GetProperty("Id").GetGuid()));
+
+        // A message over the limit on its own fails; the rest of its batch is still sent.
+        var tooLarge = CreateMessage(RandomNumberGenerator.GetBytes(3000));
+        results = await module.SendMessageAsync(new[] { messages[0], tooLarge });
+        Assert.Equal(new[] { (messages[0].Id, CoreStatus.Success), (tooLarge.Id, CoreStatus.Failed) }, results.Select(r => (r.Id, r.Status)));
     }
 
     [Fact]
