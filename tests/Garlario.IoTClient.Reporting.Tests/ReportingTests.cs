@@ -158,7 +158,8 @@ public sealed class ReportingTests : IDisposable
     public async Task Handler_uploads_file_and_sends_file_uploaded_notice()
     {
         var hub = new Hub();
-        var uploader = new Uploader();
+        // The first upload throws; the pending loop goes on and uploads the file again.
+        var uploader = new Uploader { ThrowsLeft = 1 };
         using var handler = Handler(hub, uploader);
         var file = Path.Combine(_folder, "data.xml");
         File.WriteAllText(file, "<data/>");
@@ -166,7 +167,7 @@ public sealed class ReportingTests : IDisposable
 
         var results = await FileResults(handler, message);
 
-        Assert.Equal(new[] { file }, uploader.Paths);
+        Assert.Equal(new[] { file, file }, uploader.Paths);
         var notice = hub.Sent.SelectMany(b => b).Single(m => m.Id == message.Id);
         Assert.Equal("{\"BlobName\":\"blob\",\"ContainerName\":\"container\",\"HostName\":\"host\"}", Encoding.UTF8.GetString(notice.Payload));
         Assert.Equal(ReportingStatus.Success, Assert.Single(results).Status);
@@ -269,11 +270,17 @@ public sealed class ReportingTests : IDisposable
     private sealed class Uploader : IFileUploader
     {
         public int FailuresLeft { get; set; }
+        public int ThrowsLeft { get; set; }
         public List<string> Paths { get; } = new();
 
         public Task<FileUploaderResult> UploadFileAsync(string pathOfFileToUpload)
         {
             Paths.Add(pathOfFileToUpload);
+            if (ThrowsLeft-- > 0)
+            {
+                throw new IOException("The blob storage cannot be reached.");
+            }
+
             return Task.FromResult(FailuresLeft-- > 0
                 ? new FileUploaderResult(Garlario.IoTClient.Core.Contracts.FileUploader.Status.Failed, "", "", "")
                 : new FileUploaderResult(Garlario.IoTClient.Core.Contracts.FileUploader.Status.Success, "host", "container", "blob"));
