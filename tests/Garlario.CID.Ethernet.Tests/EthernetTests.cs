@@ -94,6 +94,21 @@ public class EthernetTests : IClassFixture<TrustedInstrumentCertificate>
     }
 
     [Fact]
+    public void DisposingAnOpenPortEndsItsReceiveThreadQuietly()
+    {
+        var config = Config(autoDiscovery: false);
+        using var instrument = new Instrument(config, "TeControl", "SN-0042");
+        var port = new EthernetPort(Expected, config, _log);
+        var observer = new Observer();
+        port.Register(observer);
+        port.Open();
+
+        port.Dispose();
+
+        Assert.False(observer.Exceptions.TryTake(out _, 1000));
+    }
+
+    [Fact]
     public void InstrumentGoneRaisesConnectionLost()
     {
         var config = Config(autoDiscovery: true);
@@ -166,7 +181,8 @@ public class EthernetTests : IClassFixture<TrustedInstrumentCertificate>
     private sealed class Observer : IPortObserver
     {
         public BlockingCollection<byte[]> Data { get; } = new();
+        public BlockingCollection<Exception> Exceptions { get; } = new();
         public void OnDataReceived(IPort sender, byte[] message, uint length) => Data.Add(message.Take((int)length).ToArray());
-        public void OnExceptionOccurred(IPort sender, Exception exception) { }
+        public void OnExceptionOccurred(IPort sender, Exception exception) => Exceptions.Add(exception);
     }
 }
