@@ -16,6 +16,8 @@ public class SigningServiceTests
         var publicKey = Crypto.Provider.ExtractPublicKey(Crypto.ApplicationKey);
         var info = Crypto.Signing.VerifySignature(new Record { Text = "data" }, metadata, publicKey);
         Assert.Equal(("user", "SN1", publicKey), (info.UserId, info.SerialNumber, info.PublicKey));
+        // Keys do not show their text when logged.
+        Assert.Equal(("PrivateKey", "PublicKey"), (Crypto.ApplicationKey.ToString(), publicKey.ToString()));
 
         Assert.Throws<CryptographicException>(() => Crypto.Signing.VerifySignature(new Record { Text = "Data" }, metadata, publicKey));
         metadata["SerialNumber"] = "SN2";
