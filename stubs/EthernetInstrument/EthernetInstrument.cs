@@ -1,4 +1,4 @@
-// Stand-in for the Ethernet instrument (the "TeControl" board) that 003's EthernetPortScanner and
+// Stand-in for the Ethernet instrument (the "TeControl" board) that Port.Ethernet's EthernetPortScanner and
 // EthernetPort talk to. The real device cannot be had here. It announces itself by a "TDP" discovery
 // datagram, serves TLS as host name TeControl, answers the RPN/RSN queries with its product name and
 // serial, and keeps a connection open for data both ways. Address and ports come from the

@@ -1,6 +1,6 @@
 /*
  * Stand-in (stubs/) for the Windows Installer library msi.dll, which this machine does not have.
- * It exports the one function that 020 ConfigurationService imports, under the name the Linux loader
+ * It exports the one function that Core.Configuration's ConfigurationService imports, under the name the Linux loader
  * looks up (no W suffix is probed there; CharSet.Unicode: UTF-16 strings),
  * and answers as Windows Installer does on a machine where no product is installed through it:
  * MsiEnumRelatedProducts finds no product for any upgrade code and returns ERROR_NO_MORE_ITEMS,

@@ -1,6 +1,6 @@
 // Stand-in for the cloud instrument registration endpoint (POST https://<CloudServicesHostname>/<RegistrationPath>),
 // which cannot be had here. A small HTTPS server on 127.0.0.1 with a self-signed certificate: it takes the
-// registration request of 020 RegistrationHttpClient, checks the bearer token and the JSON fields
+// registration request of Core.Configuration's RegistrationHttpClient, checks the bearer token and the JSON fields
 // (platform, serialNumber, instrumentSize), and answers {"connectionString": "..."} with an IoT hub
 // connection string for the device "<platform>-<serialNumber>.<instrumentSize>", whose key is derived
 // from the device id. No token or another token: 401; missing fields: 400.

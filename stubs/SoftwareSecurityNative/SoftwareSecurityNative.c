@@ -1,7 +1,7 @@
 /*
  * Stand-in (stubs/) for the native library Garlario.IoTClient.SoftwareSecurityModule.Native64,
- * which is not available on this machine. It exports the two functions that 037
- * SoftwareSecurityNativeWrapper imports (CharSet.Unicode: UTF-16 buffers, 4-byte BOOL result)
+ * which is not available on this machine. It exports the two functions that the
+ * SoftwareSecurityModule's SoftwareSecurityNativeWrapper imports (CharSet.Unicode: UTF-16 buffers, 4-byte BOOL result)
  * and ALWAYS refuses: it writes an empty string and returns FALSE, so the security module throws
  * SoftwareSecurityException and the integrity check does not pass (the security gate stays in force).
  */

@@ -19,8 +19,8 @@ using Uploader = Garlario.IoTClient.Core.BlobStorageFileUploader.BlobStorageFile
 namespace Garlario.IoTClient.Cloud.Tests;
 
 /// <summary>
-/// The cloud module as 024 joins it (DeviceClientWrapper over ClientConfigurationProvider, IoTHubModule on the
-/// 026 message bus, BlobStorageFileUploader), running on the device SDK stand-in whose hub is a temp folder.
+/// The cloud module as the host joins it (DeviceClientWrapper over ClientConfigurationProvider, IoTHubModule on the
+/// message bus, BlobStorageFileUploader), running on the device SDK stand-in whose hub is a temp folder.
 /// </summary>
 public sealed class CloudConnectionTests : IDisposable
 {

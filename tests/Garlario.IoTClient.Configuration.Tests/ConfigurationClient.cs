@@ -17,7 +17,7 @@ using Stubs.Registry;
 namespace Garlario.IoTClient.Configuration.Tests;
 
 /// <summary>
-/// The configuration services as 024 ServiceRegistry/Application join them, on a temporary SQLite file and the 026 bus.
+/// The configuration services as the host's ServiceRegistry/Application join them, on a temporary SQLite file and the message bus.
 /// </summary>
 public sealed class ConfigurationClient : IDisposable
 {

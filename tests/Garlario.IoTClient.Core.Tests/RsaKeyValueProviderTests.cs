@@ -8,7 +8,7 @@ public class RsaKeyValueProviderTests
     [Fact]
     public void TheHostsEmbeddedPemKeyBecomesRsaKeyXml()
     {
-        // The public key as 024 IntegrityCheckService assembles it: CRLF between the data lines,
+        // The public key as the host's IntegrityCheckService assembles it: CRLF between the data lines,
         // none after the header or before the footer.
         var pem = "-----BEGIN PUBLIC KEY-----" + string.Join("\r\n",
             "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAklzdk4eOj/V8/3h46ADT",

@@ -30,7 +30,7 @@ public sealed class ReportingTests : IDisposable
 
     public ReportingTests()
     {
-        // Registered as 024 AddDatabase/AddServices do, on a temporary SQLite file, migrated as at startup.
+        // Registered as the host's AddDatabase/AddServices do, on a temporary SQLite file, migrated as at startup.
         var services = new ServiceCollection();
         services.AddSingleton<ILoggingChannelFactory>(NullLogging.Factory);
         services.AddDbContext<ReportingDbContext>(o => o.UseSqlite("Data Source=" + Path.Combine(_folder, "reporting.db")));

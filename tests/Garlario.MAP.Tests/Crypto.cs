@@ -3,7 +3,7 @@ using Garlario.MAP.Services.Cryptography;
 
 namespace Garlario.MAP.Tests;
 
-/// <summary>The crypto services composed as 042's DiModule joins them, with a key of the test's own.</summary>
+/// <summary>The crypto services composed as Services.Cryptography's DiModule joins them, with a key of the test's own.</summary>
 internal sealed class Crypto : ICryptoConfiguration
 {
     public Crypto(params PublicKey[] validPublicKeys)
