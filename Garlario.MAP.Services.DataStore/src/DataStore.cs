@@ -103,9 +103,7 @@ namespace Garlario.MAP.Services.DataStore
 
             var driveInfo = new DriveInfo(root);
 
-            var availableFreeSpace = driveInfo.AvailableFreeSpace;
-
-            return availableFreeSpace;
+            return driveInfo.AvailableFreeSpace;
         }
 
         public IReadOnlyList<string> GetNames([NotNull] Type type)
@@ -122,9 +120,7 @@ namespace Garlario.MAP.Services.DataStore
                     .Select(Path.GetFileName)
                     .Where(p => !p.EndsWith(MetadataExtension));
 
-                var list = names.ToList();
-
-                return list;
+                return names.ToList();
             }
 
             // A type that was never written yields an empty list, not an error.
@@ -146,9 +142,8 @@ namespace Garlario.MAP.Services.DataStore
             AssertFileExist(pathAndFileName);
 
             var file = new FileInfo(pathAndFileName);
-            var stream = file.OpenRead();
 
-            return stream;
+            return file.OpenRead();
         }
 
         public Stream OpenToWrite([NotNull] string name, [NotNull] Type type)
@@ -207,8 +202,7 @@ namespace Garlario.MAP.Services.DataStore
 
             try
             {
-                var content = XmlSerialization.Deserialize<TContent>(xmlDocument);
-                return content;
+                return XmlSerialization.Deserialize<TContent>(xmlDocument);
             }
             catch (InvalidOperationException ie)
             {
@@ -252,9 +246,7 @@ namespace Garlario.MAP.Services.DataStore
             // namespace.
             var pathPart = PathPart.GetPathPart(type);
 
-            var absolutePath = Path.Combine(_rootPath, pathPart);
-
-            return absolutePath;
+            return Path.Combine(_rootPath, pathPart);
         }
 
         private static void AssertDirectoryExist(string path)
@@ -292,9 +284,7 @@ namespace Garlario.MAP.Services.DataStore
             }
 
             // The caller owns the returned stream and must dispose it.
-            var stream = new FileStream(pathAndFileName, fileMode, fileAccess);
-
-            return stream;
+            return new FileStream(pathAndFileName, fileMode, fileAccess);
         }
 
         public void WriteMetadata<TContent>([NotNull] string name, [NotNull] IReadOnlyDictionary<string, string> metadata)
