@@ -71,17 +71,17 @@ namespace Garlario.MAP.Services.DataStore
                 throw new ArgumentException("The XML document must have a document element.", nameof(xmlDocument));
             }
 
-            T configuration;
+            T result;
 
             var serializer = new XmlSerializer(typeof(T));
 
             // Reading from the document element skips the XML declaration and any leading nodes.
             using (var reader = new XmlNodeReader(xmlDocument.DocumentElement))
             {
-                configuration = (T) serializer.Deserialize(reader);
+                result = (T) serializer.Deserialize(reader);
             }
 
-            return configuration;
+            return result;
         }
 
         [NotNull]
