@@ -60,7 +60,7 @@ namespace Garlario.MAP.Contracts.Services.Logging
                 // The message is built lazily inside the delegate, so the channel decides whether
                 // the concatenation happens at all.
                 _loggingChannel?.Log(
-                    () => ("PotentialIssue: " + issue + trace).ToString(), Severity.Warning);
+                    () => "PotentialIssue: " + issue + trace, Severity.Warning);
             }
             catch (LoggingUnavailableException) {
             }
@@ -84,7 +84,7 @@ namespace Garlario.MAP.Contracts.Services.Logging
         ///     Needed in order to avoid recursion. Activity.Current is accessed to trace activity changes.
         ///     But when assigning to AsyncLocal.Value, the activity notification observer will be called.
         ///     This in turn accesses Activity.Current (tracing as signed in -> dependency injection -> call factory to create instance -> tracing)
-        ///     which would be another assignment to AsyncLocalValue.Value calling the observer again. This never ends...
+        ///     which would be another assignment to AsyncLocal.Value calling the observer again. This never ends...
         /// </remarks>
         private static readonly AsyncLocal<ActivityId> CurrentActivityId = new AsyncLocal<ActivityId>();
 

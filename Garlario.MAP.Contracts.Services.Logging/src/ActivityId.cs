@@ -230,9 +230,9 @@ namespace Garlario.MAP.Contracts.Services.Logging
 				return new List<ActivityId>();
 			}
 
-			var parentId = new List<ActivityId> { ParentId };
-			parentId.AddRange(parentId[0].GetParents());
-			return parentId;
+			var parents = new List<ActivityId> { ParentId };
+			parents.AddRange(parents[0].GetParents());
+			return parents;
 		}
 	}
 }

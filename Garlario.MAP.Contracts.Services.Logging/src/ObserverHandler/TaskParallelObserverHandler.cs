@@ -45,7 +45,7 @@ namespace Garlario.MAP.Contracts.Services.Logging.ObserverHandler
                     {
                         Log(
                             () =>
-                                "Start of notification of failed. Observer gets deactivated!".ToString(),
+                                "Start of notification of failed. Observer gets deactivated!",
                             d =>
                                 d
                                 .Add("Exception", e)
@@ -95,8 +95,7 @@ namespace Garlario.MAP.Contracts.Services.Logging.ObserverHandler
 
             Log(
                 () =>
-                    "Notification of some observers not finished in expected timeout. Observers get deactivated!"
-                    .ToString(),
+                    "Notification of some observers not finished in expected timeout. Observers get deactivated!",
                 d => d
                     .Add("Timeout", taskInfo.Timeout)
                     .Add("Observers", notFinished.Select(n => n.InfoContainer))
@@ -124,20 +123,19 @@ namespace Garlario.MAP.Contracts.Services.Logging.ObserverHandler
 
             Log(
                 () =>
-                    "Observer notification finished with exception(s)."
-                    .ToString(),
+                    "Observer notification finished with exception(s).",
                 d =>
                 {
                     // The keys use the value after increment, so the first pair is "Observer_1"
                     // and "Exception_1".
                     uint index = 0;
                     errorTasks
-                        .ForEach(ei =>
+                        .ForEach(errorTask =>
                         {
-                            var i = index++;
+                            index++;
                             d = d
-                            .Add($"Observer_{index}", ei.InfoContainer.Target)
-                            .Add($"Exception_{index}", ei.NotificationTask.Exception);
+                            .Add($"Observer_{index}", errorTask.InfoContainer.Target)
+                            .Add($"Exception_{index}", errorTask.NotificationTask.Exception);
                         });
                 },
                 Severity.Warning);
