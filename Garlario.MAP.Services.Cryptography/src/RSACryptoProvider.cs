@@ -57,14 +57,13 @@ namespace Garlario.MAP.Services.Cryptography
 
         public PrivateKey GetOrCreateStoredKey()
         {
-            const int keySizeInBits = KeySize;
             var csp = new CspParameters
             {
                 Flags = CspProviderFlags.NoPrompt
             };
 
             csp.KeyContainerName = "Garlario.MAP.Cryptography";
-            using (var rsa = new RSACryptoServiceProvider(keySizeInBits, csp))
+            using (var rsa = new RSACryptoServiceProvider(KeySize, csp))
             {
                 return new PrivateKey(rsa.ToXmlString(true));
             }

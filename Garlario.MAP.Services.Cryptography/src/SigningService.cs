@@ -159,8 +159,8 @@ namespace Garlario.MAP.Services.Cryptography
                 dataContent.Dispose();
             }
 
-            var idHash = Encoding.UTF8.GetBytes(idString);
-            dataStream.Write(idHash, 0, idHash.Length);
+            var idBytes = Encoding.UTF8.GetBytes(idString);
+            dataStream.Write(idBytes, 0, idBytes.Length);
 
             dataStream.Position = 0;
 
