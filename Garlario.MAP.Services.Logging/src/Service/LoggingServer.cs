@@ -2,28 +2,29 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Garlario.MAP.Common.Units.Guards;
+using Garlario.MAP.Services.Logging.Client.ServiceClient;
 using Garlario.MAP.Services.Logging.Service.PipeConnection;
 
 namespace Garlario.MAP.Services.Logging.Service
 {
     internal class LoggingServer : ILoggingServer, IDisposable
     {
-        private CancellationTokenSource _cancellationToken;
+        private CancellationTokenSource _cancellationTokenSource;
         private Task _task;
-        private readonly IServerLogWriter _serverServerLogWriter;
+        private readonly IServerLogWriter _serverLogWriter;
         private readonly string _pipeName;
         private readonly object _messageLock = new object();
 
         public LoggingServer([NotNull] IServerLogWriter serverLogWriter)
         {
-            _pipeName = "MAPLoggingPipe";
-            _serverServerLogWriter = serverLogWriter;
+            _pipeName = NamedPipeServiceConnection.DefaultPipeName;
+            _serverLogWriter = serverLogWriter;
         }
 
         internal LoggingServer(IServerLogWriter serverLogWriter, string pipeName)
         {
             _pipeName = pipeName;
-            _serverServerLogWriter = serverLogWriter;
+            _serverLogWriter = serverLogWriter;
         }
 
         /// <summary>
@@ -31,17 +32,17 @@ namespace Garlario.MAP.Services.Logging.Service
         /// </summary>
         public void Start()
         {
-            _cancellationToken = new CancellationTokenSource();
+            _cancellationTokenSource = new CancellationTokenSource();
             _task = Task.Factory.StartNew(() =>
                 {
-                    DoStart(_cancellationToken.Token);
+                    DoStart(_cancellationTokenSource.Token);
                 },
                 TaskCreationOptions.LongRunning);
         }
 
         public void Stop()
         {
-            _cancellationToken.Cancel();
+            _cancellationTokenSource.Cancel();
             // Calling Stop before Start throws, because the token source is still null.
             Task.WaitAny(_task);
         }
@@ -54,7 +55,7 @@ namespace Garlario.MAP.Services.Logging.Service
                 // log writer.
                 lock (_messageLock)
                 {
-                    _serverServerLogWriter.Process(msg);
+                    _serverLogWriter.Process(msg);
                 }
             }, _pipeName))
             {
@@ -72,7 +73,7 @@ namespace Garlario.MAP.Services.Logging.Service
         /// </summary>
         public void Dispose()
         {
-            _cancellationToken?.Dispose();
+            _cancellationTokenSource?.Dispose();
             _task?.Dispose();
         }
     }

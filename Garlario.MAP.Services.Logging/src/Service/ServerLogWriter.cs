@@ -117,9 +117,9 @@ namespace Garlario.MAP.Services.Logging.Service
 
         private void Log(string message, Severity severity)
         {
-            var logEntry = new XmlLogMessage("ServerLogWriter", () => message, ActivityId.None, null, severity);
+            var logMessage = new XmlLogMessage("ServerLogWriter", () => message, ActivityId.None, null, severity);
 
-            Process(logEntry.Format(_applicationInfoAppender.AddInfo));
+            Process(logMessage.Format(_applicationInfoAppender.AddInfo));
         }
     }
 }

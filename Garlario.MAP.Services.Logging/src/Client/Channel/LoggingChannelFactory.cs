@@ -43,8 +43,7 @@ namespace Garlario.MAP.Services.Logging.Client.Channel
                 }
                 else
                 {
-                    const string pipeName = "MAPLoggingPipe";
-                    _connection = new NamedPipeServiceConnection(pipeName, new ApplicationInfoAppender(Configuration));
+                    _connection = new NamedPipeServiceConnection(NamedPipeServiceConnection.DefaultPipeName, new ApplicationInfoAppender(Configuration));
                 }
 
                 // The static Activity channel is set last, after the connection exists;
@@ -70,9 +69,7 @@ namespace Garlario.MAP.Services.Logging.Client.Channel
             var parameter = parameters.SingleOrDefault();
             if (parameter == null)
             {
-                var interfaceName = interfaceType.FullName;
-                var paramName = nameof(parameters);
-                throw new ArgumentException($"The argument {paramName} does not contain a single instance of the interface: {interfaceName} ", "parameterName");
+                throw new ArgumentException($"The argument {nameof(parameters)} does not contain a single instance of the interface: {interfaceType.FullName} ", "parameterName");
             }
 
             return parameter;

@@ -94,7 +94,7 @@ namespace Garlario.MAP.Services.Logging.Service.Signing
         {
             // For example, app_1.ulf becomes app_1.zlf. A name without ".ulf" is left unchanged,
             // so the zip would be written under the log's own name.
-            var zipLogFileName = logFileName.Replace(".ulf", ".zlf");
+            var zipLogFileName = logFileName.Replace(FilenameProvider.FileExtensions.UnzippedLog, FilenameProvider.FileExtensions.ZippedLog);
 
             using (var zipStream = _dataStore.OpenToWrite(zipLogFileName, typeof(LogFile)))
             using (var zipArchive = new ZipArchive(zipStream, ZipArchiveMode.Create, true))
@@ -120,7 +120,7 @@ namespace Garlario.MAP.Services.Logging.Service.Signing
         {
             // The signature entry sits next to the log entry in the archive, for example
             // app_1.sign.
-            var signatureMetadataName = logFileName.Replace(".ulf", ".sign");
+            var signatureMetadataName = logFileName.Replace(FilenameProvider.FileExtensions.UnzippedLog, FilenameProvider.FileExtensions.SignatureFile);
             using (var zipMemberSign = zipArchive.CreateEntry(signatureMetadataName).Open())
             {
                 stream.CopyTo(zipMemberSign);

@@ -26,12 +26,12 @@ namespace Garlario.MAP.Services.Logging.Service.Signing
             XmlDocument document = new XmlDocument();
             document.Load(file.FullName);
 
-            string tempFilename = file.FullName + ".tmp";
+            string tempFilename = file.FullName + FilenameProvider.FileExtensions.TempFile;
 
-            using (StreamWriter stream = new StreamWriter(tempFilename, false, Encoding.UTF8))
+            using (StreamWriter writer = new StreamWriter(tempFilename, false, Encoding.UTF8))
             {
                 SetSignature(document);
-                document.Save(stream);
+                document.Save(writer);
             }
 
             File.Replace(tempFilename, file.FullName, null);
@@ -51,16 +51,16 @@ namespace Garlario.MAP.Services.Logging.Service.Signing
 
         private static void RemoveFromXmlDocument(string type, XmlDocument document)
         {
-            XmlNode Header = document.DocumentElement.PreviousSibling;
-            while (Header != null)
+            XmlNode node = document.DocumentElement.PreviousSibling;
+            while (node != null)
             {
-                XmlNode Node = Header.PreviousSibling;
+                XmlNode previousNode = node.PreviousSibling;
 
-                if (IsSignatureComment(Header, type))
+                if (IsSignatureComment(node, type))
                 {
-                    document.RemoveChild(Header);
+                    document.RemoveChild(node);
                 }
-                Header = Node;
+                node = previousNode;
             }
         }
 
@@ -108,9 +108,8 @@ namespace Garlario.MAP.Services.Logging.Service.Signing
 
             private static string CreateHash(string data)
             {
-                var buffer = SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes(data));
-                var textSignature = buffer.Select(b => b.ToString("x2")).Aggregate("", (s, e) => s + e);
-                return textSignature;
+                var hashBytes = SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes(data));
+                return hashBytes.Select(b => b.ToString("x2")).Aggregate("", (s, e) => s + e);
             }
         }
     }
