@@ -420,11 +420,11 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
                 var loggingChannel = loggingChannelFactory.CreateChannel(typeof(UsbDeviceInformation));
 
                 // Create a list of all devices with the given device guid
-                var usbDeviceList = UnsafeNativeMethods.GetClassDevs(ref deviceGuid, IntPtr.Zero, IntPtr.Zero,
+                var deviceInfoSet = UnsafeNativeMethods.GetClassDevs(ref deviceGuid, IntPtr.Zero, IntPtr.Zero,
                     (UInt32)(UnsafeNativeMethods.GetClassDevsFlags.Present |
                             UnsafeNativeMethods.GetClassDevsFlags.DeviceInterface));
                 // A zero handle is taken as "no devices" and counts as success.
-                if (usbDeviceList == IntPtr.Zero)
+                if (deviceInfoSet == IntPtr.Zero)
                 {
                     // Nothing to reset in this case, and the function returns true.
                     return true;
@@ -434,14 +434,14 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
 
                 // Enumerate devices in list
                 for (uint index = 0;
-                    UnsafeNativeMethods.EnumDeviceInterfaces(usbDeviceList, IntPtr.Zero, ref deviceGuid, index,
+                    UnsafeNativeMethods.EnumDeviceInterfaces(deviceInfoSet, IntPtr.Zero, ref deviceGuid, index,
                         ref deviceInterfaceData);
                     index++)
                 {
                     var deviceInfoData = new UnsafeNativeMethods.DeviceInfoData();
 
                     // Get device info 
-                    if (!UnsafeNativeMethods.EnumDeviceInfo2(usbDeviceList, index, deviceInfoData))
+                    if (!UnsafeNativeMethods.EnumDeviceInfo2(deviceInfoSet, index, deviceInfoData))
                     {
                         // UnsafeNativeMethods.InvalidHandleValue - the device doesnt exist => fine here
                         win32ErrorCode = Marshal.GetLastWin32Error();
@@ -502,7 +502,7 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
                 if ((win32ErrorCode == UnsafeNativeMethods.Win32ErrorNoMoreItems) ||
                     (win32ErrorCode == UnsafeNativeMethods.Win32ErrorSuccess))
                 {
-                    UnsafeNativeMethods.DestroyDeviceInfoList(usbDeviceList);
+                    UnsafeNativeMethods.DestroyDeviceInfoList(deviceInfoSet);
                     // In this branch, success also needs the last CM call to have returned
                     // CrSuccess.
                     return (returnValue == UnsafeNativeMethods.CrSuccess);
@@ -574,15 +574,15 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
                 private Guid _deviceGuid;
 
                 // Handle to a device information set
-                private IntPtr _usbDeviceList = IntPtr.Zero;
+                private IntPtr _deviceInfoSet = IntPtr.Zero;
 
                 public UsbDeviceList(Guid deviceGuid)
                 {
                     _deviceGuid = deviceGuid;
-                    _usbDeviceList = UnsafeNativeMethods.GetClassDevs(ref _deviceGuid, IntPtr.Zero, IntPtr.Zero,
+                    _deviceInfoSet = UnsafeNativeMethods.GetClassDevs(ref _deviceGuid, IntPtr.Zero, IntPtr.Zero,
                         (UInt32)(UnsafeNativeMethods.GetClassDevsFlags.Present |
                                  UnsafeNativeMethods.GetClassDevsFlags.DeviceInterface));
-                    if (_usbDeviceList == IntPtr.Zero)
+                    if (_deviceInfoSet == IntPtr.Zero)
                     {
                         throw new Win32FileException();
                     }
@@ -594,10 +594,10 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
                 public UsbDeviceList()
                 {
                     _deviceGuid = Guid.Empty;
-                    _usbDeviceList = UnsafeNativeMethods.GetClassDevs(ref _deviceGuid, IntPtr.Zero, IntPtr.Zero,
+                    _deviceInfoSet = UnsafeNativeMethods.GetClassDevs(ref _deviceGuid, IntPtr.Zero, IntPtr.Zero,
                         (UInt32)(UnsafeNativeMethods.GetClassDevsFlags.AllClasses |
                                  UnsafeNativeMethods.GetClassDevsFlags.DeviceInterface));
-                    if (_usbDeviceList == IntPtr.Zero)
+                    if (_deviceInfoSet == IntPtr.Zero)
                     {
                         throw new Win32FileException();
                     }
@@ -607,7 +607,7 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
 
                 public bool EnumDeviceInterfaces(uint index)
                 {
-                    if (!UnsafeNativeMethods.EnumDeviceInterfaces(_usbDeviceList, IntPtr.Zero, ref _deviceGuid, index,
+                    if (!UnsafeNativeMethods.EnumDeviceInterfaces(_deviceInfoSet, IntPtr.Zero, ref _deviceGuid, index,
                         ref _deviceInterfaceData))
                     {
                         int lastError = Marshal.GetLastWin32Error();
@@ -633,7 +633,7 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
                     UInt32 neededSize;
 
                     // First call to get the needed information
-                    if (!UnsafeNativeMethods.GetDeviceInterfaceDetail1(_usbDeviceList, ref _deviceInterfaceData,
+                    if (!UnsafeNativeMethods.GetDeviceInterfaceDetail1(_deviceInfoSet, ref _deviceInterfaceData,
                         IntPtr.Zero, 0, out neededSize, IntPtr.Zero))
                     {
                         int lastError = Marshal.GetLastWin32Error();
@@ -644,7 +644,7 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
                     }
 
                     var data = new UnsafeNativeMethods.DeviceInterfaceDetailData();
-                    if (!UnsafeNativeMethods.GetDeviceInterfaceDetail2(_usbDeviceList, ref _deviceInterfaceData, data,
+                    if (!UnsafeNativeMethods.GetDeviceInterfaceDetail2(_deviceInfoSet, ref _deviceInterfaceData, data,
                         neededSize, out _, IntPtr.Zero))
                     {
                         throw new Win32FileException();
@@ -666,14 +666,14 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
 
                 protected virtual void Dispose(bool disposeManagedResources)
                 {
-                    if (_usbDeviceList == IntPtr.Zero)
+                    if (_deviceInfoSet == IntPtr.Zero)
                     {
                         return;
                     }
 
-                    UnsafeNativeMethods.DestroyDeviceInfoList(_usbDeviceList);
+                    UnsafeNativeMethods.DestroyDeviceInfoList(_deviceInfoSet);
 
-                    _usbDeviceList = IntPtr.Zero;
+                    _deviceInfoSet = IntPtr.Zero;
                 }
 
                 System.Collections.Generic.IEnumerator<string> System.Collections.Generic.IEnumerable<string>.GetEnumerator()

@@ -285,35 +285,35 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
     /// </summary>
     private void Write(FileData data)
     {
-      uint num1 = 0U;
-      FileData data1 = data;
+      uint bytesWritten = 0U;
+      FileData remainingData = data;
       lock (_synchObject)
       {
         do
         {
-          FileData fileData = data1;
+          FileData fileData = remainingData;
           _loggingChannel.Log("Sending data to Port", x =>
           {
             x.Add("Port", _systemPath);
             x.ToBinaryLogData("Data", fileData.Data.Take(Convert.ToInt32(fileData.Size)).ToArray());
           }, Severity.Informational);
 
-          // num1 counts bytes written so far. Example: Size 100, first write 60, so the next block
+          // bytesWritten counts bytes written so far. Example: Size 100, first write 60, so the next block
           // starts at offset 60.
-          num1 += UsbDevice.Write2(data1);
+          bytesWritten += UsbDevice.Write2(remainingData);
 
-          if (num1 != data.Size)
+          if (bytesWritten != data.Size)
           {
-            uint pos1 = num1;
+            uint writtenSoFar = bytesWritten;
             _loggingChannel.Log("Partial message wrote. Sending remaining data",
               x =>
               {
                 x.Add("Size", data.Size);
-                x.Add("Sended", pos1);
+                x.Add("Sended", writtenSoFar);
               }, Severity.Warning);
-            data1 = new FileData(data.Data.Skip((int) num1).ToArray());
+            remainingData = new FileData(data.Data.Skip((int) bytesWritten).ToArray());
           }
-        } while (num1 < data.Size);
+        } while (bytesWritten < data.Size);
       }
     }
 
@@ -323,16 +323,16 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
     /// </summary>
     private bool TryResetIn()
     {
-      for (int index1 = 0; index1 < 3; ++index1)
+      for (int attempt = 0; attempt < 3; ++attempt)
       {
-        int index = index1;
+        int attemptIndex = attempt;
 
-        Thread.Sleep((int) Math.Pow(8, index));
+        Thread.Sleep((int) Math.Pow(8, attemptIndex));
         try
         {
           _loggingChannel.Log("Trying to reset read pipe", x =>
           {
-            x.Add("Attempt", index + 1);
+            x.Add("Attempt", attemptIndex + 1);
             x.Add("Retries", 3);
           }, Severity.Warning);
 

@@ -93,7 +93,7 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
     {
       lock (_deviceScanSynchObject)
       {
-        Dictionary<ConnectionId, string> dictionary = new Dictionary<ConnectionId, string>();
+        Dictionary<ConnectionId, string> scannedIdSystemPathTable = new Dictionary<ConnectionId, string>();
         _loggingChannel.Log("Start scanning for USB devices.", Severity.Informational);
         foreach (string usbDeviceSystemPath in UsbPort.UsbDeviceInformation.GetDeviceList(GarlarioDeviceGuidString,
           _loggingChannelFactory))
@@ -111,15 +111,15 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
           // GetIdFromPath returns null for a device that cannot be read; such a device is left out
           // of this scan and tried again on the next one.
           if (connectionId != null)
-            dictionary.Add(connectionId, usbDeviceSystemPath);
+            scannedIdSystemPathTable.Add(connectionId, usbDeviceSystemPath);
         }
         // If the set of IDs is unchanged, nothing is opened or closed and the table is left as it
         // is.
-        if (CompareLists(dictionary.Keys, _connectionIdSystemPathTable.Keys))
+        if (CompareLists(scannedIdSystemPathTable.Keys, _connectionIdSystemPathTable.Keys))
           return;
         foreach (ConnectionId id in _connectionIdSystemPathTable.Keys)
         {
-          if (!dictionary.ContainsKey(id))
+          if (!scannedIdSystemPathTable.ContainsKey(id))
           {
             IWinUsb port = _instanceList.FirstOrDefault(x => Equals(x.Id, id));
             if (port != null)
@@ -137,7 +137,7 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
             }
           }
         }
-        foreach (KeyValuePair<ConnectionId, string> keyValuePair in dictionary)
+        foreach (KeyValuePair<ConnectionId, string> keyValuePair in scannedIdSystemPathTable)
         {
           if (!_connectionIdSystemPathTable.ContainsKey(keyValuePair.Key))
           {
@@ -152,7 +152,7 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
             _portListener?.OnNewConnection(port, keyValuePair.Key);
           }
         }
-        _connectionIdSystemPathTable = dictionary;
+        _connectionIdSystemPathTable = scannedIdSystemPathTable;
       }
     }
 
@@ -163,13 +163,13 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
     /// </summary>
     private ConnectionId GetIdFromPath(string usbDeviceSystemPath)
     {
-      int num = 0;
-      UsbPort usbPort1;
+      int retryCount = 0;
+      UsbPort usbPort;
       ConnectionId connectionId = null;
       try
       {
-        usbPort1 = new UsbPort(usbDeviceSystemPath, true, _loggingChannelFactory);
-        usbPort1.Create(FileAccess.ReadWrite, FileShare.ReadWrite, FileMode.Open);
+        usbPort = new UsbPort(usbDeviceSystemPath, true, _loggingChannelFactory);
+        usbPort.Create(FileAccess.ReadWrite, FileShare.ReadWrite, FileMode.Open);
       }
       catch (Win32FileException ex)
       {
@@ -183,24 +183,24 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
 
         try
         {
-          usbPort1.Initialize();
-          usbPort1.LoadUsbConfiguration();
-          string[] strArray = usbDeviceSystemPath.Split('#');
-          if (strArray.Length < 3)
+          usbPort.Initialize();
+          usbPort.LoadUsbConfiguration();
+          string[] pathParts = usbDeviceSystemPath.Split('#');
+          if (pathParts.Length < 3)
           {
             _loggingChannel.Log("Cannot handle usb path. Ignoring",
               x => x.Add("usbDeviceSystemPath", usbDeviceSystemPath));
-            usbPort1.Dispose();
+            usbPort.Dispose();
             return null;
           }
-          string s = strArray[2].Replace('_', ' ');
-          string deviceSerialNumber = usbPort1.SerialNumber;
-          connectionId = new ConnectionId("USB", usbPort1.Manufacturer, usbPort1.Product,
-            usbPort1.ProductId.ToString(CultureInfo.InvariantCulture), s);
-          usbPort1.Cancel();
+          string pathSerialNumber = pathParts[2].Replace('_', ' ');
+          string deviceSerialNumber = usbPort.SerialNumber;
+          connectionId = new ConnectionId(PortTypes.Usb, usbPort.Manufacturer, usbPort.Product,
+            usbPort.ProductId.ToString(CultureInfo.InvariantCulture), pathSerialNumber);
+          usbPort.Cancel();
           // The ID uses the serial number from the path. A different descriptor serial is only
           // logged.
-          if (s != deviceSerialNumber)
+          if (pathSerialNumber != deviceSerialNumber)
           {
             _loggingChannel.Log("Probably multiple usb instances found with same serial number",
               x => x.Add("deviceSerialNumber", deviceSerialNumber), Severity.Error);
@@ -208,32 +208,32 @@ namespace Garlario.CID.Base.Communication.Port.WinUsb
         }
         catch (UsbPortException ex)
         {
-          if (num >= 3)
+          if (retryCount >= 3)
           {
             _loggingChannel.Log("Error while scanning usb node list",
               x => x.Add(ex), Severity.Error);
-            usbPort1.Dispose();
+            usbPort.Dispose();
             return null;
           }
 
-          ++num;
-          int tempErrorCount = num;
+          ++retryCount;
+          int tempErrorCount = retryCount;
           _loggingChannel.Log("Retry to scan node list", x => x.Add("errorCount", tempErrorCount),
             Severity.Error);
           try
           {
-            usbPort1.ResetIn();
+            usbPort.ResetIn();
           }
-          catch (UsbPortException ex2)
+          catch (UsbPortException resetException)
           {
             _loggingChannel.Log("Exception occured while reseting usb device",
-              x => x.Add(ex2), Severity.Error);
+              x => x.Add(resetException), Severity.Error);
             break;
           }
         }
       } while (connectionId == null);
 
-      usbPort1.Dispose();
+      usbPort.Dispose();
       return connectionId;
     }
 
