@@ -127,8 +127,8 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet
 
                     _loggingChannel.Log(() => $"Opened port", Severity.Informational);
 
-                    var currentId = Activity.Current;
-                    _receiveThread = new Thread(() => ReveiveThreadMethod(_cancellationTokenSource.Token, currentId))
+                    var currentActivityId = Activity.Current;
+                    _receiveThread = new Thread(() => ReveiveThreadMethod(_cancellationTokenSource.Token, currentActivityId))
                     {
                         IsBackground = true,
                         Priority = ThreadPriority.AboveNormal,

@@ -157,10 +157,10 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet
         internal EthernetConfiguration WaitForBroadcastConfiguration(IUdpClient listener)
         {
             _loggingChannel.Log(() => $"Waiting for broadcast...", Severity.Informational);
-            var ip = new IPEndPoint(IPAddress.Any, _configuration.AutoDiscoveryPort);
+            var remoteEndPoint = new IPEndPoint(IPAddress.Any, _configuration.AutoDiscoveryPort);
             while (!_isCanceled)
             {
-                var data = listener.Receive(ip);
+                var data = listener.Receive(remoteEndPoint);
                 // checks whether package is TDP, which is the only protocol supported at the moment
                 if (data.Length < 9 || Encoding.ASCII.GetString(data, 0, 3) != "TDP")
                 {
@@ -238,7 +238,7 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet
 
         private string GetPortType()
         {
-            return "ETH";
+            return PortTypes.Ethernet;
         }
 
         private String GetManufacturer(ISocket socket)

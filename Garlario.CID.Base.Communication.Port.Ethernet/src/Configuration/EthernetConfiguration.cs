@@ -205,7 +205,7 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet.Configuration
                 }
 
                 this._loggingChannel?.Log(
-                    () => "Configured IpAddressString could not be parsed, returning 0.0.0.0 IP instead".ToString(),
+                    () => "Configured IpAddressString could not be parsed, returning 0.0.0.0 IP instead",
                     Severity.Error);
 
                 return new IPAddress(0);
@@ -257,7 +257,7 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet.Configuration
                     // Every resolution failure falls back to the configured IP, so callers cannot
                     // tell which source the endpoint came from.
                     this._loggingChannel?.Log(
-                        () => "Configured Hostname could not be resolved, returning configured IP instead".ToString(),
+                        () => "Configured Hostname could not be resolved, returning configured IP instead",
                         Severity.Error);
                 }
             }
@@ -312,7 +312,7 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet.Configuration
             // When the instance was created without a logging channel, for example by
             // XmlSerializer through the parameterless constructor, nothing is logged and only the
             // exception remains.
-            this._loggingChannel?.Log(() => "Configured port is out of range".ToString(), Severity.Error);
+            this._loggingChannel?.Log(() => "Configured port is out of range", Severity.Error);
             throw new ArgumentOutOfRangeException(nameof(port));
         }
 

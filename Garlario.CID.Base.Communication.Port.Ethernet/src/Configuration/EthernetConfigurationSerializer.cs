@@ -26,8 +26,7 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet.Configuration
                         .Location ?? ""),
                     $"{nameof(EthernetConfiguration)}.config")))
             {
-                var deserialized = (EthernetConfiguration)xmlSerializer.Deserialize(reader);
-                return deserialized;
+                return (EthernetConfiguration)xmlSerializer.Deserialize(reader);
             }
         }
     }
