@@ -33,10 +33,10 @@ namespace Garlario.CID.API.Shared.Configuration
         /// </summary>
         public object Clone()
         {
-            var c = (ArcChannelConfiguration)MemberwiseClone();
-            c.TipSensor = (ArcChannelSensorConfiguration)c.TipSensor.Clone();
-            c.FlowSensor = (ArcChannelSensorConfiguration)c.FlowSensor.Clone();
-            return c;
+            var clone = (ArcChannelConfiguration)MemberwiseClone();
+            clone.TipSensor = (ArcChannelSensorConfiguration)clone.TipSensor.Clone();
+            clone.FlowSensor = (ArcChannelSensorConfiguration)clone.FlowSensor.Clone();
+            return clone;
         }
     }
 }

@@ -36,9 +36,9 @@ namespace Garlario.CID.API.Shared.Configuration
         /// </summary>
         public object Clone()
         {
-            var e = (ArcValveControllerConfiguration)MemberwiseClone();
-            e.Channels = Channels?.Select(c => c.Clone()).Cast<ArcChannelConfiguration>().ToList();
-            return e;
+            var clone = (ArcValveControllerConfiguration)MemberwiseClone();
+            clone.Channels = Channels?.Select(channel => channel.Clone()).Cast<ArcChannelConfiguration>().ToList();
+            return clone;
         }
     }
 }

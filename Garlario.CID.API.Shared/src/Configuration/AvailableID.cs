@@ -80,8 +80,7 @@ namespace Garlario.CID.API.Shared.Configuration
 
       foreach (var part in parts)
       {
-        var keyParams = new KeyParams(part);
-        result.Add(keyParams);
+        result.Add(new KeyParams(part));
       }
 
       return result;
@@ -622,8 +621,7 @@ namespace Garlario.CID.API.Shared.Configuration
     {
       // Reads the identifier from the element text, consuming the element, then rebuilds the
       // cached string just as the constructor does.
-      var serialized = reader.ReadElementContentAsString();
-      _values = InternalParse(serialized);
+      _values = InternalParse(reader.ReadElementContentAsString());
 
       if (_values == null || _values.Count < 1)
       {

@@ -31,12 +31,12 @@ namespace Garlario.CID.API.Shared.Configuration
         /// </summary>
         public object Clone()
         {
-            var c = (ClldConfiguration) MemberwiseClone();
+            var clone = (ClldConfiguration) MemberwiseClone();
             if (IdSuffix != null)
             {
-                c.IdSuffix = new AvailableID(IdSuffix);
+                clone.IdSuffix = new AvailableID(IdSuffix);
             }
-            return c;
+            return clone;
         }
 
         #region Not Serialized

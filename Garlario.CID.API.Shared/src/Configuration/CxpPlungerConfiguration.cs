@@ -59,11 +59,11 @@ namespace Garlario.CID.API.Shared.Configuration
         /// </summary>
         public new object Clone()
         {
-            var c = (CxpPlungerConfiguration) base.Clone();
-            c.SyringeVolume = SyringeVolume;
-            c.SyringStroke = SyringStroke;
-            c.MaxSpeed = MaxSpeed;
-            return c;
+            var clone = (CxpPlungerConfiguration) base.Clone();
+            clone.SyringeVolume = SyringeVolume;
+            clone.SyringStroke = SyringStroke;
+            clone.MaxSpeed = MaxSpeed;
+            return clone;
         }
     }
 }

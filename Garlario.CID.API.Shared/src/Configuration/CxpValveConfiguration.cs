@@ -32,12 +32,12 @@ namespace Garlario.CID.API.Shared.Configuration
         /// </summary>
         public object Clone()
         {
-            var c = (CxpValveConfiguration)MemberwiseClone();
+            var clone = (CxpValveConfiguration)MemberwiseClone();
             if (IdSuffix != null)
             {
-                c.IdSuffix = new AvailableID(IdSuffix);
+                clone.IdSuffix = new AvailableID(IdSuffix);
             }
-            return c;
+            return clone;
         }
     }
 }

@@ -27,13 +27,13 @@ namespace Garlario.CID.API.Shared.Configuration
         /// </summary>
         public object Clone()
         {
-            var c = (EmptyConfiguration)MemberwiseClone();
+            var clone = (EmptyConfiguration)MemberwiseClone();
             if (IdSuffix != null)
             {
-                c.IdSuffix = new AvailableID(IdSuffix);
-                c.CanIdentifier = new AvailableID(CanIdentifier);
+                clone.IdSuffix = new AvailableID(IdSuffix);
+                clone.CanIdentifier = new AvailableID(CanIdentifier);
             }
-            return c;
+            return clone;
         }
     }
 }

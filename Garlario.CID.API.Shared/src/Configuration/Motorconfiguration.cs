@@ -143,11 +143,11 @@ namespace Garlario.CID.API.Shared.Configuration
                     // Only the Condition and the three ranges are carried over, so any other state
                     // on Charge is not copied. A null range in the source relies on the Range copy
                     // constructor's handling of null.
-                    Charge c = new Charge(charge.Condition);
-                    c.AccelerationRange = new Range<double>(charge.AccelerationRange);
-                    c.SpeedRange = new Range<double>(charge.SpeedRange);
-                    c.DecelerationRange = new Range<double>(charge.DecelerationRange);
-                    clone._chargeDefinitionList.Add(c);
+                    Charge chargeCopy = new Charge(charge.Condition);
+                    chargeCopy.AccelerationRange = new Range<double>(charge.AccelerationRange);
+                    chargeCopy.SpeedRange = new Range<double>(charge.SpeedRange);
+                    chargeCopy.DecelerationRange = new Range<double>(charge.DecelerationRange);
+                    clone._chargeDefinitionList.Add(chargeCopy);
                 });
             }
 

@@ -51,12 +51,12 @@ namespace Garlario.CID.API.Shared.Configuration
         /// </summary>
         public object Clone()
         {
-            var c = (PmpConfiguration)MemberwiseClone();
+            var clone = (PmpConfiguration)MemberwiseClone();
             if (IdSuffix != null)
             {
-                c.IdSuffix = new AvailableID(IdSuffix);
+                clone.IdSuffix = new AvailableID(IdSuffix);
             }
-            return c;
+            return clone;
         }
     }
 }

@@ -81,13 +81,11 @@ namespace Garlario.CID.API.Shared.Configuration
         {
             // CreateParameters is copied by the constructor, each parameter is cloned, and scaling
             // is cloned only when present, so the clone shares no mutable state with the source.
-            PortConfiguration clone = new PortConfiguration(PortId, PortName, PortTypeId, CreateParameters.ToArray())
+            return new PortConfiguration(PortId, PortName, PortTypeId, CreateParameters.ToArray())
             {
                 PortParameters = PortParameters.Select(x => (PortParameter)x.Clone()).ToList(),
                 PortScaling = (PortScalingConfiguration)PortScaling?.Clone()
             };
-
-            return clone;
         }
 
         #endregion ICloneable member functions

@@ -250,8 +250,7 @@ namespace Garlario.CID.API.Shared.Configuration
         writer.WriteStartElement("Configuration");
         writer.WriteAttributeString("Type", config.GetType().FullName);
 
-        var canIdentifier = config.CanIdentifier.ToString();
-        writer.WriteAttributeString("IdSuffix", canIdentifier);
+        writer.WriteAttributeString("IdSuffix", config.CanIdentifier.ToString());
 
         // Metadata is looked up by IdSuffix, so each configuration's IdSuffix must equal the key
         // it was stored under, or this lookup throws.

@@ -31,12 +31,12 @@ namespace Garlario.CID.API.Shared.Exceptions
     }
 
     public FirmwareUploadException(InstrumentId id, FirmwareDownloadError error, string message)
-      : this(id, error, message, (Exception)null)
+      : this(id, error, message, null)
     {
     }
 
     public FirmwareUploadException(InstrumentId id, FirmwareDownloadError error, Exception innerException)
-      : this(id, error, (string)null, innerException)
+      : this(id, error, null, innerException)
     {
     }
 

@@ -12,7 +12,7 @@ namespace Garlario.CID.API.Shared.Exceptions
     /// second.
     /// </summary>
     public UnknownModuleException(int moduleId, byte functionId)
-      : base(string.Format("Message was tried to send to an unknown Module {0} : {1}", (object)moduleId, (object)functionId))
+      : base(string.Format("Message was tried to send to an unknown Module {0} : {1}", moduleId, functionId))
     {
       this.ModuleId = moduleId;
       this.FunctionId = functionId;

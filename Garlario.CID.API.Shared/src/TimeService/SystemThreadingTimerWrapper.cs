@@ -17,12 +17,12 @@ namespace Garlario.CID.API.Shared.TimeService
         /// </summary>
         public SystemThreadingTimerWrapper(TimerCallback callback, object state, uint dueTime, long period)
         {
-            _timer = new Timer(callback, state, (long) dueTime, period);
+            _timer = new Timer(callback, state, dueTime, period);
         }
 
         public bool Change(uint dueTime, long period)
         {
-            return _timer.Change((long) dueTime, period);
+            return _timer.Change(dueTime, period);
         }
 
         public void Dispose()
