@@ -253,9 +253,9 @@ namespace Garlario.CID.Base.Communication.Shared.Win32
                 // positive, and the estimate is restarted from the masked value so the subtraction
                 // below stays sane.
                 var now = Environment.TickCount;
-                var isSigned = now < 0;
+                var tickCountWrapped = now < 0;
                 now = now & int.MaxValue;
-                if (isSigned)
+                if (tickCountWrapped)
                 {
                     Interlocked.Exchange(ref _estimatedWriteTime, now);
                 }
