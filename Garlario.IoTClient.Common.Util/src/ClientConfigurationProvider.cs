@@ -134,14 +134,14 @@ namespace Garlario.IoTClient.Common.Util
         public bool TryGetConnectionTestUri(out Uri connectionTestUri)
         {
             connectionTestUri = null;
-            string getConnectionTestUrl = _configuration[ConnectionTestUriConfigurationKey];
-            if (string.IsNullOrWhiteSpace(getConnectionTestUrl))
+            string connectionTestUrl = _configuration[ConnectionTestUriConfigurationKey];
+            if (string.IsNullOrWhiteSpace(connectionTestUrl))
             {
                 _loggingChannel.Log(() => "No configuration for connection test uri found.");
                 return false;
             }
             
-            if (Uri.TryCreate(getConnectionTestUrl, UriKind.Absolute, out var uri) &&
+            if (Uri.TryCreate(connectionTestUrl, UriKind.Absolute, out var uri) &&
                 (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
             {
                 _loggingChannel.Log(() => "Syntactically valid connection test uri found.");
@@ -161,7 +161,7 @@ namespace Garlario.IoTClient.Common.Util
             
             string cloudOperationTimeoutInMsString = _configuration[CloudOperationTimeoutConfigurationKey];
 
-            // Converting string to unit to check the incorrect data
+            // Converting string to uint to check the incorrect data
             if (string.IsNullOrWhiteSpace(cloudOperationTimeoutInMsString) ||
                 !uint.TryParse(cloudOperationTimeoutInMsString, NumberStyles.None, new NumberFormatInfo(), out uint timeoutInMs))
             {

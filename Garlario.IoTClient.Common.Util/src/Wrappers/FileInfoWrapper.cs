@@ -32,14 +32,12 @@ namespace Garlario.IoTClient.Common.Util.Wrappers
 
         public string GetFileExtension(string exeFileName)
         {
-            FileInfo fileInfo = new FileInfo(exeFileName);
-            return fileInfo.Extension;
+            return new FileInfo(exeFileName).Extension;
         }
 
         public string GetFileInfoName(string exeFileName)
         {
-            FileInfo fileInfo = new FileInfo(exeFileName);
-            return fileInfo.Name;
+            return new FileInfo(exeFileName).Name;
         }
     }
 }
