@@ -166,9 +166,7 @@ public class ConfigurationService : IConfigurationService
             return string.Empty;
         }
 
-        var version = registryKey?.GetValue("DisplayVersion")?.ToString();
-
-        return version ?? string.Empty;
+        return registryKey?.GetValue("DisplayVersion")?.ToString() ?? string.Empty;
     }
 
     private bool InstrumentDataChanged(RegistrationData registrationData)
@@ -241,9 +239,9 @@ public class ConfigurationService : IConfigurationService
                 break;
             }
 
-            var currentValue2 = currentProp.GetValue(currentConf) is string s ? s : "";
-            var newValue2 = currentProp.GetValue(newConf) as string ?? "";
-            if (!currentValue2.Equals(newValue2, StringComparison.InvariantCulture))
+            var currentText = currentProp.GetValue(currentConf) as string ?? "";
+            var newText = currentProp.GetValue(newConf) as string ?? "";
+            if (!currentText.Equals(newText, StringComparison.InvariantCulture))
             {
                 _messageBus.Publish(MessageTopicName.ReconnectToCloud.ToString(), string.Empty);
                 break;

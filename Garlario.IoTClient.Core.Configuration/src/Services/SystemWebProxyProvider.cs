@@ -39,12 +39,10 @@ public class SystemWebProxyProvider : ISystemWebProxyProvider
             return null;
         }
 
-        var proxySettings = new ProxySettings
+        return new ProxySettings
         {
             ProxyHost = proxyUri.Host,
             ProxyPort = proxyUri.Port
         };
-
-        return proxySettings;
     }
 }
