@@ -43,12 +43,12 @@ public class DeviceClientWrapper : IDeviceClientWrapper
 
             // Only the MQTT over WebSocket transport is offered, so the connection uses the
             // WebSocket port and the proxy setting below can apply to it.
-            var mqttTransportHandler = new MqttTransportSettings(TransportType.Mqtt_WebSocket_Only);
+            var mqttTransportSettings = new MqttTransportSettings(TransportType.Mqtt_WebSocket_Only);
 
             if (_connectionSettingsProvider.TryGetConfiguredProxy(out var proxy))
             {
                 _loggingChannel.Log(() => "Load proxy settings successful", Severity.Debug);
-                mqttTransportHandler.Proxy = proxy;
+                mqttTransportSettings.Proxy = proxy;
             }
             else
             {
@@ -57,7 +57,7 @@ public class DeviceClientWrapper : IDeviceClientWrapper
 
             // Replaces any earlier client without closing it, so call DisconnectFromCloudAsync
             // before reconnecting.
-            AzureDeviceClient = DeviceClient.CreateFromConnectionString(deviceConnectionString, new ITransportSettings[] { mqttTransportHandler });
+            AzureDeviceClient = DeviceClient.CreateFromConnectionString(deviceConnectionString, new ITransportSettings[] { mqttTransportSettings });
             // The handler is attached before OpenAsync so the status changes raised while opening
             // also reach the caller.
             AzureDeviceClient.SetConnectionStatusChangesHandler(statusChangesHandler);

@@ -129,17 +129,17 @@ public class IoTHubModule : IIoTHubModule
 
         // Only the individual payloads are gzip-compressed; the JSON envelope around them is
         // serialized as plain UTF-8.
-        var compressedMessage = ConvertMessageToByteArray(uploadMessage);
+        var serializedMessage = ConvertMessageToByteArray(uploadMessage);
 
         _loggingChannel.Log(() => "Successful converted message to byte array.", Severity.Information);
 
-        var messageSizeIsValid = ValidateMessageSize(compressedMessage);
+        var messageSizeIsValid = ValidateMessageSize(serializedMessage);
 
         _loggingChannel.Log(() => $"Converted message size is valid = {messageSizeIsValid}.", Severity.Warning);
 
         // The size check runs on the full serialized bundle, so an oversized bundle is halved and
         // each half goes back through SendMessageAsync with its own size check.
-        return await SendOrSplitMessagesAsync(messagesToSend, messageSizeIsValid, compressedMessage);
+        return await SendOrSplitMessagesAsync(messagesToSend, messageSizeIsValid, serializedMessage);
     }
 
     #endregion
@@ -202,18 +202,17 @@ public class IoTHubModule : IIoTHubModule
 
     private static byte[] ConvertMessageToByteArray(CloudMessage messageReadyToConvert)
     {
-        var serializeObject = JsonConvert.SerializeObject(messageReadyToConvert);
-        var messageBytes = Encoding.UTF8.GetBytes(serializeObject);
+        var messageJson = JsonConvert.SerializeObject(messageReadyToConvert);
 
-        return messageBytes;
+        return Encoding.UTF8.GetBytes(messageJson);
     }
 
-    private async Task<List<ReportResult>> SendOrSplitMessagesAsync(IList<ReportingMessage> messagesToSend, bool messageSizeIsValid, byte[] compressedMessage)
+    private async Task<List<ReportResult>> SendOrSplitMessagesAsync(IList<ReportingMessage> messagesToSend, bool messageSizeIsValid, byte[] serializedMessage)
     {
         List<ReportResult> reportResults;
         if (messageSizeIsValid)
         {
-            reportResults = await TrySendMessagesAsync(messagesToSend, compressedMessage);
+            reportResults = await TrySendMessagesAsync(messagesToSend, serializedMessage);
         }
         else
         {
@@ -234,7 +233,7 @@ public class IoTHubModule : IIoTHubModule
         switch (status)
         {
             case ConnectionStatus.Connected: //recovery from connection lost or regular client connection established
-                _messageBus.Publish("CloudConnectionStatus", CloudConnectionStatus.Connected);
+                _messageBus.Publish(MessageTopicName.CloudConnectionStatus.ToString(), CloudConnectionStatus.Connected);
                 _loggingChannel.Log(() => $"Connection to cloud established.", Severity.Warning);
                 break;
 
@@ -243,12 +242,12 @@ public class IoTHubModule : IIoTHubModule
                 break;
 
             case ConnectionStatus.Disconnected_Retrying:
-                _messageBus.Publish("CloudConnectionStatus", CloudConnectionStatus.Disconnected_Retrying);
+                _messageBus.Publish(MessageTopicName.CloudConnectionStatus.ToString(), CloudConnectionStatus.Disconnected_Retrying);
                 _loggingChannel.Log(() => $"Connection to cloud lost but retry is ongoing. Reason for connection lost: {reason}", Severity.Warning);
                 break;
 
             case ConnectionStatus.Disconnected:
-                _messageBus.Publish("CloudConnectionStatus", CloudConnectionStatus.Disconnected);
+                _messageBus.Publish(MessageTopicName.CloudConnectionStatus.ToString(), CloudConnectionStatus.Disconnected);
                 _loggingChannel.Log(() => $"Connection to cloud lost retry is not ongoing anymore. Reason for connection lost: {reason}", Severity.Warning);
                 break;
         }
@@ -313,10 +312,10 @@ public class IoTHubModule : IIoTHubModule
         if (messagesToSend.Count < 2)
             return CreateReportResults(messagesToSend, ReportingStatus.Failed);
 
-        var messagesAmount = messagesToSend.Count / 2;
+        var firstHalfCount = messagesToSend.Count / 2;
 
-        var firstHalf = messagesToSend.Take(messagesAmount).ToList();
-        var secondHalf = messagesToSend.Skip(messagesAmount).ToList();
+        var firstHalf = messagesToSend.Take(firstHalfCount).ToList();
+        var secondHalf = messagesToSend.Skip(firstHalfCount).ToList();
 
         var result = new List<ReportResult>();
 
@@ -335,9 +334,9 @@ public class IoTHubModule : IIoTHubModule
     }
 
     private async Task<List<ReportResult>> TrySendMessagesAsync(IList<ReportingMessage> uncompressedOriginalMessages,
-        byte[] compressedMessageToSend)
+        byte[] serializedMessageToSend)
     {
-        var messageToSendToCloud = new Message(compressedMessageToSend)
+        var messageToSendToCloud = new Message(serializedMessageToSend)
         {
             ContentType = "application/JSON",
             ContentEncoding = "utf-8"
@@ -347,8 +346,7 @@ public class IoTHubModule : IIoTHubModule
         messageToSendToCloud.Properties.Add("MessageType", uncompressedOriginalMessages[0].MessageType.ToString());
         messageToSendToCloud.Properties.Add("Version", "2");
 
-        var allIds = uncompressedOriginalMessages.Select(x => x.Id).ToList();
-        var allGuidsAsString = string.Join(',', allIds);
+        var allGuidsAsString = string.Join(',', uncompressedOriginalMessages.Select(x => x.Id));
 
         if (await _deviceClientWrapper.SendEventAsync(messageToSendToCloud))
         {
@@ -456,13 +454,13 @@ public class IoTHubModule : IIoTHubModule
     /// async void because the bus handler returns void; an exception thrown here is not observed by
     /// the publisher.
     /// </summary>
-    private async void OnConnectToCloudHandler(object obj)
+    private async void OnConnectToCloudHandler(object message)
     {
         if (!await ConnectToCloudAsync())
             _loggingChannel.Log(() => $"Could not able to establish a connection to cloud", Severity.Critical);
     }
 
-    private async void OnReConnectToCloudHandler(object obj)
+    private async void OnReConnectToCloudHandler(object message)
     {
         // A failed disconnect is only logged; the reconnect is still attempted.
         if (!await DisconnectFromCloudAsync())
