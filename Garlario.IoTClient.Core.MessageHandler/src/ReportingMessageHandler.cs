@@ -79,9 +79,8 @@ public class ReportingMessageHandler : IMessagesSender, IDisposable
 
     private void TryGetConfigurationParameter<T>(string parameter, T defaultValue, out T value)
     {
-        var configValue = _configuration.GetSection("ReportingMessage")
-            .GetValue(parameter, defaultValue);
-        value = configValue ?? defaultValue;
+        value = _configuration.GetSection("ReportingMessage")
+            .GetValue(parameter, defaultValue) ?? defaultValue;
     }
 
     private void ProcessMessages()

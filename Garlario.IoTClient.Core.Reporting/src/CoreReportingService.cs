@@ -34,7 +34,7 @@ namespace Garlario.IoTClient.Core.Reporting
             // is discarded.
             _messageBus.Subscribe(
                 "ReportingMessage",
-                new Action<object>(message => Report((ReportingMessage)message)));
+                message => Report((ReportingMessage)message));
         }
 
         /// <summary>

@@ -78,7 +78,6 @@ namespace Garlario.IoTClient.ReportingModule.Contracts
             Payload = reportingPayload.Payload;
             PayloadType = reportingPayload.PayloadType;
             PayloadVersion = reportingPayload.PayloadVersion;
-            PayloadVersion = reportingPayload.PayloadVersion;
 
             // Instrument identity is flattened onto the message instead of keeping the
             // InstrumentInfo reference.

@@ -24,8 +24,8 @@ public class ReportingMessageEntity
     {
         get
         {
-            var timeSpan = TimeSpan.FromTicks(TimestampOffsetAsTicks);
-            return new DateTimeOffset(TimestampDateTimeAsTicks, timeSpan);
+            var offset = TimeSpan.FromTicks(TimestampOffsetAsTicks);
+            return new DateTimeOffset(TimestampDateTimeAsTicks, offset);
         }
         set
         {

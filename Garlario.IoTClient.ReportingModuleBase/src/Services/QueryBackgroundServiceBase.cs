@@ -12,7 +12,7 @@ public abstract class QueryBackgroundServiceBase
     private const int Delay = 1;
 
     private readonly ILoggingChannel _loggingChannel;
-    private readonly ISemaphoreSlimWrapper _semaphoreSlimeWrapper;
+    private readonly ISemaphoreSlimWrapper _semaphoreSlimWrapper;
 
     protected QueryBackgroundServiceBase(
         ILoggingChannelFactory loggingChannelFactory,
@@ -22,7 +22,7 @@ public abstract class QueryBackgroundServiceBase
         PreCondition.AssertNotNull(semaphoreSlimeWrapperFactory, nameof(semaphoreSlimeWrapperFactory));
 
         _loggingChannel = loggingChannelFactory.CreateChannel(typeof(QueryBackgroundServiceBase));
-        _semaphoreSlimeWrapper = semaphoreSlimeWrapperFactory.CreateSemeSemaphoreSlimWrapper();
+        _semaphoreSlimWrapper = semaphoreSlimeWrapperFactory.CreateSemeSemaphoreSlimWrapper();
     }
 
     protected async Task ProcessNextMessagesAsync(
@@ -44,7 +44,7 @@ public abstract class QueryBackgroundServiceBase
             _loggingChannel.Log(() => $"No message to send. Delay process for {Delay} second.", Severity.Info);
             // Waits up to one second unless stoppingToken is cancelled first; this also runs when
             // a batch was sent but nothing in it counted as handled.
-            await _semaphoreSlimeWrapper.WaitAsync(TimeSpan.FromSeconds(Delay), stoppingToken).ConfigureAwait(false);
+            await _semaphoreSlimWrapper.WaitAsync(TimeSpan.FromSeconds(Delay), stoppingToken).ConfigureAwait(false);
         }
     }
 
