@@ -65,15 +65,15 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
             {
                 try
                 {
-                    var fileInfoWrapper = _fileInfoWrapper.GetVersionInfo(driver.InstallationPath);
-                    if (fileInfoWrapper.FileVersion != null)
+                    var versionInfo = _fileInfoWrapper.GetVersionInfo(driver.InstallationPath);
+                    if (versionInfo.FileVersion != null)
                     {
-                        driver.Version = fileInfoWrapper.FileVersion;
+                        driver.Version = versionInfo.FileVersion;
                     }
 
-                    if (fileInfoWrapper.FileName != null)
+                    if (versionInfo.FileName != null)
                     {
-                        driver.InstallationPath = fileInfoWrapper.FileName;
+                        driver.InstallationPath = versionInfo.FileName;
                         driver.PackageName = _fileInfoWrapper.GetFileInfoName(driver.InstallationPath);
                     }
 
@@ -159,22 +159,22 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
         {
             try
             {
-                using var registry = _registryService.ClassesRoot().OpenSubKey(key);
+                using var progIdKey = _registryService.ClassesRoot().OpenSubKey(key);
 
-                if (registry.Name is null)
+                if (progIdKey.Name is null)
                 {
                     return;
                 }
 
                 string clsid;
-                using (var clsidReg = registry.OpenSubKey("CLSID"))
+                using (var clsidKey = progIdKey.OpenSubKey("CLSID"))
                 {
-                    if (clsidReg.Name is null)
+                    if (clsidKey.Name is null)
                     {
                         return;
                     }
 
-                    clsid = clsidReg.GetValue(null) as string;
+                    clsid = clsidKey.GetValue(null) as string;
 
                     if (clsid is null)
                     {
@@ -182,14 +182,14 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
                     }
                 }
 
-                using var regClsid = _registryService.ClassesRoot().OpenSubKey(@"Wow6432Node\CLSID\" + clsid);
+                using var wow6432ClsidKey = _registryService.ClassesRoot().OpenSubKey(@"Wow6432Node\CLSID\" + clsid);
 
-                if (regClsid.Name is null)
+                if (wow6432ClsidKey.Name is null)
                 {
                     return;
                 }
 
-                using var localServer = regClsid.OpenSubKey("LocalServer32");
+                using var localServer = wow6432ClsidKey.OpenSubKey("LocalServer32");
 
                 var localServerValue = localServer.GetValue(null) as string;
 
@@ -247,19 +247,19 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
         /// <summary>
         /// Returns null when the key or value is missing; the failure is logged rather than thrown.
         /// </summary>
-        private object? GetRegistryKey(IRegistryKey root, string key, string path)
+        private object? GetRegistryValue(IRegistryKey root, string subKeyPath, string valueName)
         {
             object returnValue = null;
 
             try
             {
-                var openedSubKey = root.OpenSubKey(key);
-                returnValue = openedSubKey.GetValue(path);
+                var openedSubKey = root.OpenSubKey(subKeyPath);
+                returnValue = openedSubKey.GetValue(valueName);
                 openedSubKey.Close();
             }
             catch (Exception ex)
             {
-                _loggingChannel.LogException(() => "Registry Key: " + key + " not found", ex);
+                _loggingChannel.LogException(() => "Registry Key: " + subKeyPath + " not found", ex);
             }
 
             return returnValue;
@@ -267,7 +267,7 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
 
         private bool TryCurrentUserEvowareRegistryKey(ref string path)
         {
-            var regKeyValue = GetRegistryKey(_registryService.CurrentUser(), _evowareRegistryKey, _evowareData) as string;
+            var regKeyValue = GetRegistryValue(_registryService.CurrentUser(), _evowareRegistryKey, _evowareData) as string;
             if (regKeyValue is not null)
             {
                 path = regKeyValue;
@@ -282,7 +282,7 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
 
         private bool TryCurrentUserSoftwareExplorerShellRegistry(ref string path)
         {
-            var regKeyValue = GetRegistryKey(_registryService.CurrentUser(), _softwareMicrosoftWindowsCurrentversionExplorerShellFolders, _appData) as string;
+            var regKeyValue = GetRegistryValue(_registryService.CurrentUser(), _softwareMicrosoftWindowsCurrentversionExplorerShellFolders, _appData) as string;
 
             if (regKeyValue is not null)
             {
@@ -298,7 +298,7 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
 
         private bool TryLocalMachineEvowareRegistryKey(ref string path)
         {
-            var regKeyValue = GetRegistryKey(_registryService.LocalMachine(), _evowareRegistryKey, _evowareData) as string;
+            var regKeyValue = GetRegistryValue(_registryService.LocalMachine(), _evowareRegistryKey, _evowareData) as string;
 
             if (regKeyValue is not null)
             {
@@ -314,7 +314,7 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
 
         private bool TryLocalMachineExplorerShell(ref string path)
         {
-            var regKeyValue = GetRegistryKey(_registryService.LocalMachine(), _softwareMicrosoftWindowsCurrentversionExplorerShellFolders,
+            var regKeyValue = GetRegistryValue(_registryService.LocalMachine(), _softwareMicrosoftWindowsCurrentversionExplorerShellFolders,
                 _commonAppData) as string;
 
             if (regKeyValue is not null)

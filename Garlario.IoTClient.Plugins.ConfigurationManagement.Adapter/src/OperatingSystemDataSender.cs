@@ -59,9 +59,9 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
             var operatingSystemMajor = SearchValueInRegistry("CurrentMajorVersionNumber");
             // The edition ID is used as the second part, giving for example "Windows 10
             // Professional".
-            var operatingSystemMinor = SearchValueInRegistry("CompositionEditionID");
+            var operatingSystemEdition = SearchValueInRegistry("CompositionEditionID");
 
-            var operatingSystemData = "Windows " + operatingSystemMajor + " " + operatingSystemMinor;
+            var operatingSystemData = "Windows " + operatingSystemMajor + " " + operatingSystemEdition;
 
             _loggingChannel.Log(() => "Current operating system: " + operatingSystemData);
 
@@ -77,14 +77,14 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
             return buildVersion;
         }
 
-        private string SearchValueInRegistry(string value)
+        private string SearchValueInRegistry(string valueName)
         {
             using var softwareKey = _registryService.LocalMachine().OpenSubKey(@"Software");
             using var keyForOperatingSystemVersion = softwareKey.OpenSubKey(@"Microsoft\Windows NT\CurrentVersion");
             var registryValueNames = keyForOperatingSystemVersion.GetValueNames();
             // Value names are compared case-sensitively, so a differently cased name counts as
             // missing.
-            var registryValueName = registryValueNames?.FirstOrDefault(x => x.Equals(value, StringComparison.InvariantCulture));
+            var registryValueName = registryValueNames?.FirstOrDefault(x => x.Equals(valueName, StringComparison.InvariantCulture));
             if (registryValueName is not null)
             {
                 var registryValueData = Convert.ToString(keyForOperatingSystemVersion.GetValue(registryValueName), System.Globalization.CultureInfo.InvariantCulture);
@@ -94,7 +94,7 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
                 }
             }
 
-            throw new RegistryValueMissingException("Could not find " + value + " in registry");
+            throw new RegistryValueMissingException("Could not find " + valueName + " in registry");
         }
     }
 }

@@ -101,9 +101,9 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
                 return;
             }
 
-            using var file = new StreamWriter(stream);
+            using var writer = new StreamWriter(stream);
             var serializer = new JsonSerializer { Formatting = Formatting.Indented };
-            serializer.Serialize(file, Messages);
+            serializer.Serialize(writer, Messages);
         }
 
         /// <summary>

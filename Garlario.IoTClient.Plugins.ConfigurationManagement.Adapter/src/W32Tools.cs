@@ -47,12 +47,9 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter
                 var stringBuilder = new StringBuilder(MaxNoOfAllowedCharter);
                 // One slot is left for the terminating null, so the value read is at most 499
                 // characters.
-                var maxCharacterLength = MaxNoOfAllowedCharter - 1;
-                var ret = GetPrivateProfileStringW(section, entry, def, stringBuilder, (uint)maxCharacterLength, filename);
-
                 // An empty value gives an empty string, not the default, even when a default was
                 // passed.
-                if (ret < 1)
+                if (GetPrivateProfileStringW(section, entry, def, stringBuilder, MaxNoOfAllowedCharter - 1, filename) < 1)
                 {
                     return string.Empty;
                 }

@@ -45,13 +45,11 @@ public class RegistryHelper : IRegistryHelper
 
         // Returns the first upgrade key whose value names contain the product code, or null if
         // none match.
-        return CreateUpgradeGuid(upgradedSubKeyNames, upgradeCodeRegistryRoot, productCodeForSearch);
+        return FindUpgradeGuid(upgradedSubKeyNames, upgradeCodeRegistryRoot, productCodeForSearch);
     }
 
-    private static Guid? CreateUpgradeGuid(string[] upgradedSubKeyNames, IRegistryKey upgradeCodeRegistryRoot, string productCodeSearchString)
+    private static Guid? FindUpgradeGuid(string[] upgradedSubKeyNames, IRegistryKey upgradeCodeRegistryRoot, string productCodeSearchString)
     {
-        Guid? upgradeGuid = null;
-
         foreach (var subKeyName in upgradedSubKeyNames)
         {
             var subKey = upgradeCodeRegistryRoot.OpenSubKey(subKeyName);
@@ -61,18 +59,18 @@ public class RegistryHelper : IRegistryHelper
                 continue;
             }
 
-            if (UpgradeGuid(productCodeSearchString, valueNames, subKey, out var foundUpgradeGuid))
+            if (TryFindUpgradeGuid(productCodeSearchString, valueNames, subKey, out var foundUpgradeGuid))
             {
                 return foundUpgradeGuid;
             }
         }
 
-        return upgradeGuid;
+        return null;
     }
 
-    private static bool UpgradeGuid(string productCodeSearchString, string[] valueNames, IRegistryKey subKey, out Guid? upgradedGuid)
+    private static bool TryFindUpgradeGuid(string productCodeSearchString, string[] valueNames, IRegistryKey subKey, out Guid? upgradeGuid)
     {
-        upgradedGuid = null;
+        upgradeGuid = null;
         // Matching is a case-insensitive substring test over the value names, not an exact
         // comparison.
         if (valueNames.Any(s => s.Contains(productCodeSearchString, StringComparison.OrdinalIgnoreCase)))
@@ -86,7 +84,7 @@ public class RegistryHelper : IRegistryHelper
             // registry form.
             if (TryConvertRegistryFormat(subKey.Name, out var upgradeCodeAsGuid))
             {
-                upgradedGuid = upgradeCodeAsGuid;
+                upgradeGuid = upgradeCodeAsGuid;
                 return true;
             }
         }
@@ -94,9 +92,9 @@ public class RegistryHelper : IRegistryHelper
         return false;
     }
 
-    private static bool TryConvertRegistryFormat(string name, out Guid? convertFromRegistryFormat)
+    private static bool TryConvertRegistryFormat(string name, out Guid? upgradeCode)
     {
-        convertFromRegistryFormat = null;
+        upgradeCode = null;
 
         // Only the last path segment of the full key name holds the packed GUID.
         var nameWithoutPath = name.Split('\\').LastOrDefault();
@@ -105,8 +103,8 @@ public class RegistryHelper : IRegistryHelper
             return false;
         }
 
-        convertFromRegistryFormat = ConvertFromRegistryFormat(nameWithoutPath);
-        if (convertFromRegistryFormat != null)
+        upgradeCode = ConvertFromRegistryFormat(nameWithoutPath);
+        if (upgradeCode != null)
         {
             return true;
         }
@@ -138,15 +136,15 @@ public class RegistryHelper : IRegistryHelper
     /// </summary>
     private static string Reverse(object value, params int[] pattern)
     {
-        string? str = value.ToString()?.Replace("-", "", StringComparison.OrdinalIgnoreCase);
-        var sb = new StringBuilder();
-        var pos = 0;
-        foreach (var p in pattern)
+        string? hexDigits = value.ToString()?.Replace("-", "", StringComparison.OrdinalIgnoreCase);
+        var result = new StringBuilder();
+        var offset = 0;
+        foreach (var segmentLength in pattern)
         {
-            sb.Append(str != null ? new string(str.Substring(pos, p).Reverse().ToArray()) : null);
-            pos += p;
+            result.Append(hexDigits != null ? new string(hexDigits.Substring(offset, segmentLength).Reverse().ToArray()) : null);
+            offset += segmentLength;
         }
 
-        return sb.ToString();
+        return result.ToString();
     }
 }

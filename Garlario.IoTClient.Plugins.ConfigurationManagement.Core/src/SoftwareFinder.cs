@@ -128,9 +128,9 @@ public class SoftwareFinder : ISoftwareFinder
 
     private SoftwarePackage GetProgramInfo(string publisher, IRegistryKey registryKey, PlatformType platformType)
     {
-        // CheckPublisher returns true when the publisher does not match, so a true result rejects
-        // the entry.
-        if (CheckPublisher(publisher, registryKey))
+        // IsFromOtherPublisher returns true when the publisher does not match, so a true result
+        // rejects the entry.
+        if (IsFromOtherPublisher(publisher, registryKey))
         {
             return null;
         }
@@ -172,8 +172,7 @@ public class SoftwareFinder : ISoftwareFinder
             return result;
         }
 
-        var success = int.TryParse(installDate.ToString(), out int installDateAsInt);
-        if (success)
+        if (int.TryParse(installDate.ToString(), out int installDateAsInt))
         {
             result = installDateAsInt;
         }
@@ -238,11 +237,11 @@ public class SoftwareFinder : ISoftwareFinder
         return registryKey.GetValue(RegistryStringConstants.DisplayName)?.ToString();
     }
 
-    private static bool CheckPublisher(string publisher, IRegistryKey registryKey)
+    private static bool IsFromOtherPublisher(string publisher, IRegistryKey registryKey)
     {
-        var publisherObj = registryKey.GetValue(RegistryStringConstants.RegKeyPublisher);
+        var publisherValue = registryKey.GetValue(RegistryStringConstants.RegKeyPublisher);
         // The match is a case-insensitive substring test, so any publisher value containing the
         // vendor name counts; a missing Publisher value rejects the entry.
-        return publisherObj is null || !publisherObj.ToString().ToUpperInvariant().Contains(publisher.ToUpperInvariant(), StringComparison.InvariantCulture);
+        return publisherValue is null || !publisherValue.ToString().ToUpperInvariant().Contains(publisher.ToUpperInvariant(), StringComparison.InvariantCulture);
     }
 }

@@ -72,17 +72,17 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.FluentEvo
                 instrumentSerialNumber,
                 int.Parse(instrumentSize, CultureInfo.InvariantCulture));
 
-            var softwareInfos = new List<SoftwarePackage>();
+            var softwarePackages = new List<SoftwarePackage>();
             var fluentEvoSoftware =
                 _softwareFinder.Get(PlatformType.FluentEvo);
             // An empty result still produces a message, with an empty package list.
             if (fluentEvoSoftware.Any())
             {
-                softwareInfos.AddRange(fluentEvoSoftware);
+                softwarePackages.AddRange(fluentEvoSoftware);
             }
 
             var softwareInfo =
-                new SoftwareInfo(_repository.InstrumentId, softwareInfos);
+                new SoftwareInfo(_repository.InstrumentId, softwarePackages);
 
             var payload = new ReportingPayload(
                 JsonSerializerWrapper.SerializeToUtf8Bytes(softwareInfo),
@@ -100,7 +100,7 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.FluentEvo
             // sent.
             _messageBus.Publish(nameof(ReportingMessage), message);
 
-            _repository.Data = softwareInfos;
+            _repository.Data = softwarePackages;
             _repository.SoftwareInfo = softwareInfo;
             _repository.SaveChanges();
         }

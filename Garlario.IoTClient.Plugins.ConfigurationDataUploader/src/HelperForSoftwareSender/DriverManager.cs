@@ -163,7 +163,7 @@ internal class DriverManager : IDriverManager
                     return;
                 }
 
-                string? localServer;
+                string? clsid;
 
                 using (IRegistryKey? classidkey = root.OpenSubKey("CLSID"))
                 {
@@ -172,15 +172,15 @@ internal class DriverManager : IDriverManager
                         return;
                     }
 
-                    localServer = classidkey.GetValue(null) as string;
+                    clsid = classidkey.GetValue(null) as string;
 
-                    if (localServer is null)
+                    if (clsid is null)
                     {
                         return;
                     }
                 }
 
-                using (IRegistryKey? classIdkey2 = _registryService.ClassesRoot().OpenSubKey(@"Wow6432Node\CLSID\" + localServer))
+                using (IRegistryKey? classIdkey2 = _registryService.ClassesRoot().OpenSubKey(@"Wow6432Node\CLSID\" + clsid))
                 {
                     if (classIdkey2.Name is null)
                     {
@@ -254,19 +254,19 @@ internal class DriverManager : IDriverManager
     /// Returns null when the key or value is missing, and logs it; callers take null to mean "try
     /// the next source".
     /// </summary>
-    private object? GetRegistryKey(IRegistryKey root, string key, string path)
+    private object? GetRegistryValue(IRegistryKey root, string subKeyPath, string valueName)
     {
         object? keyValue = null;
 
         try
         {
-            IRegistryKey subKey = root.OpenSubKey(key);
-            keyValue = subKey.GetValue(path);
+            IRegistryKey subKey = root.OpenSubKey(subKeyPath);
+            keyValue = subKey.GetValue(valueName);
             subKey.Close();
         }
         catch (System.Exception ex)
         {
-            _loggingChannel.LogException(() => $"Registry Key: {key} not found", ex);
+            _loggingChannel.LogException(() => $"Registry Key: {subKeyPath} not found", ex);
         }
 
         return keyValue;
@@ -274,7 +274,7 @@ internal class DriverManager : IDriverManager
 
     private bool TryCurrentUserEvowareRegistryKey(ref string path)
     {
-        var currentUserEvowareKey = GetRegistryKey(_registryService.CurrentUser(), _evowareRegistryKey, _evowareData) as string;
+        var currentUserEvowareKey = GetRegistryValue(_registryService.CurrentUser(), _evowareRegistryKey, _evowareData) as string;
 
         if (currentUserEvowareKey is not null)
         {
@@ -291,7 +291,7 @@ internal class DriverManager : IDriverManager
 
     private bool TryCurrentUserSoftwareExplorerShellRegistry(ref string path)
     {
-        var currentUserSoftwareKey = GetRegistryKey(_registryService.CurrentUser(), _softwareMicrosoftWindowsCurrentversionExplorerShellFolders, _appData) as string;
+        var currentUserSoftwareKey = GetRegistryValue(_registryService.CurrentUser(), _softwareMicrosoftWindowsCurrentversionExplorerShellFolders, _appData) as string;
 
         if (currentUserSoftwareKey is not null)
         {
@@ -308,7 +308,7 @@ internal class DriverManager : IDriverManager
 
     private bool TryLocalMachineEvowareRegistryKey(ref string path)
     {
-        var localMachineEvowareKey = GetRegistryKey(_registryService.LocalMachine(), _evowareRegistryKey, _evowareData) as string;
+        var localMachineEvowareKey = GetRegistryValue(_registryService.LocalMachine(), _evowareRegistryKey, _evowareData) as string;
 
         if (localMachineEvowareKey is not null)
         {
@@ -325,7 +325,7 @@ internal class DriverManager : IDriverManager
 
     private bool TryLocalMachineExplorerShell(ref string path)
     {
-        var localMachineExplorerKey = GetRegistryKey(_registryService.LocalMachine(), _softwareMicrosoftWindowsCurrentversionExplorerShellFolders, _commonAppData) as string;
+        var localMachineExplorerKey = GetRegistryValue(_registryService.LocalMachine(), _softwareMicrosoftWindowsCurrentversionExplorerShellFolders, _commonAppData) as string;
 
         if (localMachineExplorerKey is not null)
         {

@@ -46,10 +46,10 @@ public class RegistryHelper : IRegistryHelper
             return null;
         }
 
-        return CreateUpgradeGuid(upgradedSubKeyNames, upgradeCodeRegistryRoot, searchString);
+        return FindUpgradeGuid(upgradedSubKeyNames, upgradeCodeRegistryRoot, searchString);
     }
 
-    private static Guid? CreateUpgradeGuid(string[] upgradedSubKeyNames, IRegistryKey upgradeCodeRegistryRoot, string productCodeSearchString)
+    private static Guid? FindUpgradeGuid(string[] upgradedSubKeyNames, IRegistryKey upgradeCodeRegistryRoot, string productCodeSearchString)
     {
         Guid? upgradedGuid = null;
 
@@ -59,7 +59,7 @@ public class RegistryHelper : IRegistryHelper
             var subKey = upgradeCodeRegistryRoot.OpenSubKey(subKeyName);
             var valueNames = subKey.GetValueNames();
 
-            if (valueNames is not null && UpgradeGuid(productCodeSearchString, valueNames, subKey, out var guid))
+            if (valueNames is not null && TryFindUpgradeGuid(productCodeSearchString, valueNames, subKey, out var guid))
             {
                 return guid;
             }
@@ -68,7 +68,7 @@ public class RegistryHelper : IRegistryHelper
         return upgradedGuid;
     }
 
-    private static bool UpgradeGuid(string productCodeSearchString, string[] valueNames, IRegistryKey subKey, out Guid? upgradedGuid)
+    private static bool TryFindUpgradeGuid(string productCodeSearchString, string[] valueNames, IRegistryKey subKey, out Guid? upgradedGuid)
     {
         upgradedGuid = null;
 

@@ -129,7 +129,7 @@ public class SoftwareFinder : ISoftwareFinder
     /// </summary>
     private SoftwarePackage GetProgramInfo(string publisher, IRegistryKey registryKey)
     {
-        if (CheckPublisher(publisher, registryKey))
+        if (IsFromOtherPublisher(publisher, registryKey))
         {
             return null;
         }
@@ -237,7 +237,7 @@ public class SoftwareFinder : ISoftwareFinder
     /// Returns true when the entry should be skipped: there is no publisher value, or it does not
     /// contain the publisher name, ignoring case.
     /// </summary>
-    private static bool CheckPublisher(string publisher, IRegistryKey registryKey)
+    private static bool IsFromOtherPublisher(string publisher, IRegistryKey registryKey)
     {
         var publisherValue = registryKey.GetValue(RegistryStringConstants.RegKeyPublisher);
 

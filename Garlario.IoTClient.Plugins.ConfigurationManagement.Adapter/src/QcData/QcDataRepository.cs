@@ -35,10 +35,10 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter.QcData
             if (_dataStore.DoesNameExist(nameof(QcDataRepository), typeof(IConfigurationManagementRepository)))
             {
                 using (var stream = _dataStore.OpenToRead(nameof(QcDataRepository), typeof(IConfigurationManagementRepository)))
-                using (var sr = new StreamReader(stream))
+                using (var reader = new StreamReader(stream))
                 {
                     // Fill Configuration
-                    var result = sr.ReadToEnd();
+                    var result = reader.ReadToEnd();
                     // If the stored JSON is "null", Data becomes null; GetFiles and Send check
                     // Data for null.
                     Data = JsonConvert.DeserializeObject<QcDataPaths>(result);
@@ -55,8 +55,8 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter.QcData
                 {
                     // Fill Configuration
                     using var stream = _dataStore.OpenToRead(nameof(IQcDataPaths), typeof(IQcDataPaths));
-                    using var sr = new StreamReader(stream);
-                    var result = sr.ReadToEnd();
+                    using var reader = new StreamReader(stream);
+                    var result = reader.ReadToEnd();
                     Data = JsonConvert.DeserializeObject<QcDataPaths>(result);
                 }
                 else
@@ -106,7 +106,7 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter.QcData
             foreach (var xmlSourcePath in Data.SourcePaths)
             {
                 // Source folders that do not exist are skipped quietly.
-                var files = _directory.Exists(xmlSourcePath) ? GetXmlFilesStaringWithStaticInfo(xmlSourcePath) : new List<FileInfo>();
+                var files = _directory.Exists(xmlSourcePath) ? GetXmlFilesStartingWithStatisticInfo(xmlSourcePath) : new List<FileInfo>();
 
                 // When two folders hold files with the same name, only the first folder's file is
                 // kept, so the earlier path wins.
@@ -119,16 +119,15 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.Adapter.QcData
             return fileList;
         }
 
-        private List<FileInfo> GetXmlFilesStaringWithStaticInfo(string dataSourcePath)
+        private List<FileInfo> GetXmlFilesStartingWithStatisticInfo(string dataSourcePath)
         {
             // Only .xml files whose name starts with StatisticInfo are taken, both checks ignoring
             // case.
-            var result = _directory.GetFiles(dataSourcePath)
-                                   .Where(f => f.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
-                                   .Select(s => new FileInfo(s))
-                                   .Where(d => d.Name.StartsWith(@"StatisticInfo", StringComparison.OrdinalIgnoreCase));
-
-            return result.ToList();
+            return _directory.GetFiles(dataSourcePath)
+                             .Where(f => f.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
+                             .Select(s => new FileInfo(s))
+                             .Where(d => d.Name.StartsWith(@"StatisticInfo", StringComparison.OrdinalIgnoreCase))
+                             .ToList();
         }
     }
 }

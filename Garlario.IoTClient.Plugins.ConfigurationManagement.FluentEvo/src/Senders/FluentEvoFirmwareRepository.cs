@@ -38,12 +38,12 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.FluentEvo.Senders
 
             using var stream = _dataStore.OpenToRead(FileName, typeof(IConfigurationManagementRepository));
             using var reader = new StreamReader(stream);
-            var deserializeData =
+            var storedFiles =
                 JsonConvert.DeserializeObject<Dictionary<string, DateTime>>(reader.ReadToEnd());
             // A file that deserializes to null keeps the empty set, so all files look new again.
-            if (deserializeData != null)
+            if (storedFiles != null)
             {
-                _previouslySentFilesWithLastChangedTime = deserializeData;
+                _previouslySentFilesWithLastChangedTime = storedFiles;
             }
             else
             {
@@ -78,9 +78,9 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.FluentEvo.Senders
                 return;
             }
 
-            using var streamResults = new StreamWriter(stream);
-            var serialize = new JsonSerializer { Formatting = Formatting.Indented };
-            serialize.Serialize(streamResults, currentFiles);
+            using var writer = new StreamWriter(stream);
+            var serializer = new JsonSerializer { Formatting = Formatting.Indented };
+            serializer.Serialize(writer, currentFiles);
             _previouslySentFilesWithLastChangedTime.Clear();
             foreach (var file in currentFiles)
             {

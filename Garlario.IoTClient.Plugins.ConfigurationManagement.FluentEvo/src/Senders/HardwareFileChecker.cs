@@ -42,9 +42,9 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.FluentEvo.Senders
         {
             try
             {
-                var systemInfo =
+                var hardwareInfoFile =
                     new FileInfo(_hardwareInfoFileRepository.GetSystemInfo().HardwareInfoFilePath);
-                var directory = systemInfo.Directory;
+                var directory = hardwareInfoFile.Directory;
                 if (directory == null)
                 {
                     return string.Empty;
@@ -68,14 +68,14 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.FluentEvo.Senders
 
         private bool FileIsValid(FileSystemInfo fileSystemInfo)
         {
-            var regex = Regex.Match(
+            var match = Regex.Match(
                 fileSystemInfo.Name,
                 HardwareFileNameRegex);
 
             var serialNumber = _configuration["IoTClient:Configuration:SerialNumber"];
             // Groups[1] is the named group "sn", since named groups are numbered after unnamed
             // ones. A null serial number never equals a group value, so every file is rejected.
-            if (!regex.Success || regex.Groups[1].Value != serialNumber)
+            if (!match.Success || match.Groups[1].Value != serialNumber)
             {
                 return false;
             }

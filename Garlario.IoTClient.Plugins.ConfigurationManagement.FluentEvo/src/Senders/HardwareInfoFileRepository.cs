@@ -69,8 +69,8 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.FluentEvo.Senders
                 return;
             }
 
-            using var streamResults = new StreamWriter(stream);
-            new JsonSerializer { Formatting = Formatting.Indented }.Serialize(streamResults, new SystemInfo());
+            using var writer = new StreamWriter(stream);
+            new JsonSerializer { Formatting = Formatting.Indented }.Serialize(writer, new SystemInfo());
         }
     }
 }

@@ -83,8 +83,7 @@ namespace Garlario.IoTClient.Plugins.ConfigurationManagement.FluentEvo.Senders
                              .Where(f => FileNameConstraints.Check(f.fileName))
                              .Select(f => f.path))
                 {
-                    var dateTime = _file.GetLastWriteTime(path);
-                    configFiles.Add(path, dateTime);
+                    configFiles.Add(path, _file.GetLastWriteTime(path));
                 }
             }
             catch (Exception e)
