@@ -40,7 +40,7 @@ internal class OneViewGrpcService : OneViewService.OneViewServiceBase
         _loggerChannel = channelFactory.CreateChannel(typeof(OneViewGrpcService));
         var maxAllowedRequest = _configuration.GetValue<int>("OneViewAllowedMaxRequests");
         // Caps the configured limit at 100. A missing or zero setting yields zero, and then the
-        // count check at line 90 rejects every request.
+        // concurrent-request check in GetIntrospectData rejects every request.
         _allowedMaxConcurrentRequests = maxAllowedRequest > AbsoluteMaxRequest ? AbsoluteMaxRequest : maxAllowedRequest;
     }
 
@@ -64,7 +64,7 @@ internal class OneViewGrpcService : OneViewService.OneViewServiceBase
         if (!Guid.TryParseExact(request.Id, "D", out var requestMessageId))
         {
             _loggerChannel.Log(() => "The message Id is invalid; It must be in GUID format.", Severity.Warning);
-            return await Task.FromResult(new IntrospectDataResponseProto { Status = Status.InvalidRequest, Message = "The message Id is invalid; It must be in GUID format." });
+            return new IntrospectDataResponseProto { Status = Status.InvalidRequest, Message = "The message Id is invalid; It must be in GUID format." };
         }
 
         // The topic is unique per request id, for example "IntrospectData-" followed by the id in
@@ -114,7 +114,7 @@ internal class OneViewGrpcService : OneViewService.OneViewServiceBase
             // JSON.
             responseMessage = JsonConvert.DeserializeObject<IncomingIntrospectData>(incomingResponse.ToString()!)!;
             var payloadBytes = System.Text.Encoding.UTF8.GetBytes(responseMessage.Payload.ToString()!);
-            var payload = MapResponseToProto(new IntrospectData(responseMessage.Id, responseMessage.Timestamp, responseMessage.PayloadVersion, responseMessage.PayloadType, payloadBytes));
+            var introspectDataProto = MapResponseToProto(new IntrospectData(responseMessage.Id, responseMessage.Timestamp, responseMessage.PayloadVersion, responseMessage.PayloadType, payloadBytes));
 
             // The payload is mapped before the id check, so a mismatched reply still carries its
             // data back to the caller.
@@ -124,11 +124,11 @@ internal class OneViewGrpcService : OneViewService.OneViewServiceBase
                 return new IntrospectDataResponseProto
                 {
                     Status = Status.InvalidRequest,
-                    Message = "MessageID miss match. ID of response message does not match ID from request message.", IntrospectData = payload
+                    Message = "MessageID miss match. ID of response message does not match ID from request message.", IntrospectData = introspectDataProto
                 };
             }
 
-            return new IntrospectDataResponseProto { Status = Status.Ok, IntrospectData = payload };
+            return new IntrospectDataResponseProto { Status = Status.Ok, IntrospectData = introspectDataProto };
         }
         finally
         {

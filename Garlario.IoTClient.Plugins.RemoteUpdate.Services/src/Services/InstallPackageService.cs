@@ -47,15 +47,15 @@ namespace Garlario.IoTClient.Plugins.RemoteUpdate.Services.Services
 
         public string GetMsiProperty(string msiFile, string property)
         {
-            if (MsiOpenPackageEx(msiFile, MsiOpenPackageFlagsIgnoreMachineState, out var package) != 0)
+            if (MsiOpenPackageEx(msiFile, MsiOpenPackageFlagsIgnoreMachineState, out var packageHandle) != 0)
             {
                 return string.Empty;
             }
 
             var buffer = new StringBuilder(256);
             var length = buffer.Capacity;
-            var result = MsiGetProperty(package, property, buffer, ref length);
-            MsiCloseHandle(package);
+            var result = MsiGetProperty(packageHandle, property, buffer, ref length);
+            MsiCloseHandle(packageHandle);
             return result == 0 ? buffer.ToString() : string.Empty;
         }
 

@@ -67,7 +67,7 @@ public class RemoteUpdateGrpcService : Common.Grpc.Contracts.RemoteUpdate.Remote
                     Status = UpdateStatus.Unknown
                 });
                 // Other bus subscribers learn that the client has been told about this package.
-                _messageBus.Publish("NotifiedRemoteUpdatePackage", (object)package);
+                _messageBus.Publish("NotifiedRemoteUpdatePackage", package);
                 _loggingChannel.Log(() => "Successfully notified remote update Package is available to client",
                     Severity.Informational);
             }
@@ -102,7 +102,7 @@ public class RemoteUpdateGrpcService : Common.Grpc.Contracts.RemoteUpdate.Remote
         // InProgress.
         var package = new Services.Domain.RemoteUpdatePackage(request.Id, RemoteUpdateStatus.InProgress);
 
-        _messageBus.Publish("InstallRemoteUpdatePackage", (object)package);
+        _messageBus.Publish("InstallRemoteUpdatePackage", package);
         _loggingChannel.Log(() => "Successfully published a message to install Package", Severity.Informational);
     }
 }
