@@ -48,6 +48,22 @@ public class ConfigurationTests
     }
 
     [Fact]
+    public void A_cloned_motion_drive_configuration_is_edited_apart_from_the_original()
+    {
+        var original = new TeMotionDriveConfiguration();
+        original.SecurityDistance.Max = 5;
+        original.EncoderCalibration.Speed = 2;
+
+        var clone = (TeMotionDriveConfiguration)original.Clone();
+        clone.SecurityDistance.Max = 9;
+        clone.EncoderCalibration.Speed = 7;
+        clone.ControllerConfigurations.Add(new ControllerConfiguration());
+
+        Assert.Equal((5d, 2d), (original.SecurityDistance.Max, original.EncoderCalibration.Speed));
+        Assert.Empty(original.ControllerConfigurations);
+    }
+
+    [Fact]
     public void Unknown_type_name_is_reported_and_the_other_entries_still_load()
     {
         var dictionary = new ConfigurationDictionary(new CidApiSharedConfigurationTypeResolver(), "P");

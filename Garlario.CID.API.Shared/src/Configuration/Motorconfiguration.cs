@@ -100,9 +100,8 @@ namespace Garlario.CID.API.Shared.Configuration
         {
             // MemberwiseClone copies value-type and string members, and every reference field
             // still points at the original objects. Each block below replaces one shared reference
-            // with a new copy. Any reference field not replaced (ControllerConfigurations,
-            // EncoderCalibration, SecurityDistance, MonitorEncoderError, IdSuffix, CanIdentifier)
-            // stays shared between the original and the clone.
+            // with a new copy. Any reference field not replaced (MonitorEncoderError, IdSuffix,
+            // CanIdentifier) stays shared between the original and the clone.
             TeMotionDriveConfiguration clone = (TeMotionDriveConfiguration)this.MemberwiseClone();
 
             if (_reducedMovementData != null)
@@ -189,6 +188,30 @@ namespace Garlario.CID.API.Shared.Configuration
             if (this.MoveableRange != null)
             {
                 clone.MoveableRange = new Range<double>(this.MoveableRange);
+            }
+
+            if (this.SecurityDistance != null)
+            {
+                clone.SecurityDistance = new Range<double>(this.SecurityDistance);
+            }
+
+            if (this.EncoderCalibration != null)
+            {
+                clone.EncoderCalibration = new EncoderCalibration
+                {
+                    Speed = this.EncoderCalibration.Speed,
+                    Current = this.EncoderCalibration.Current,
+                    ReducedCurrent = this.EncoderCalibration.ReducedCurrent,
+                    EncoderOffset = this.EncoderCalibration.EncoderOffset,
+                    HoldInitTime = this.EncoderCalibration.HoldInitTime,
+                    Direction = this.EncoderCalibration.Direction
+                };
+            }
+
+            if (this.ControllerConfigurations != null)
+            {
+                // As with the other lists, the elements stay shared.
+                clone.ControllerConfigurations = new List<ControllerConfiguration>(this.ControllerConfigurations);
             }
 
             if (_constantForceMoveParameterSets != null)
