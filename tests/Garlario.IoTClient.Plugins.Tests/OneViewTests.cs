@@ -48,6 +48,9 @@ public class OneViewTests
         Assert.Equal(global::OneView.Status.Ok, response.Status);
         Assert.Equal(("Answer", "42"), (response.IntrospectData.PayloadType, response.IntrospectData.Payload.ToStringUtf8()));
         Assert.Empty(plugins.Bus.GetTopicsStartsWith("IntrospectData"));
+
+        await plugins.Service<OneViewGrpcService>().GetIntrospectData(Request(Guid.NewGuid().ToString()), new CallContext(new CancellationToken(true)));
+        Assert.Empty(plugins.Bus.GetTopicsStartsWith("IntrospectData"));
     }
 
     [Fact]

@@ -95,12 +95,9 @@ internal class OneViewGrpcService : OneViewService.OneViewServiceBase
             await Task.Delay(DelayToMonitorIncomingMessage);
         }
 
-        // The topic is removed only after a successful reply. After a cancellation or a mismatched
-        // id it stays subscribed and keeps counting toward the limit.
-        if (result.Status == Status.Ok)
-        {
-            _messageBus.Unsubscribe(topicName);
-        }
+        // The topic is removed after a reply, a mismatched id or a cancellation alike, so it no
+        // longer counts toward the limit.
+        _messageBus.Unsubscribe(topicName);
 
         return result;
     }
