@@ -25,7 +25,7 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet
 
         private readonly ILoggingChannel _loggingChannel;
 
-        private readonly CancellationTokenSource _cancellationTokenSource;
+        private CancellationTokenSource _cancellationTokenSource;
         private bool _disposed;
 
         /// <summary>
@@ -126,6 +126,13 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet
                     _socket.Connect(Configuration.GetIpEndpoint());
 
                     _loggingChannel.Log(() => $"Opened port", Severity.Informational);
+
+                    if (_cancellationTokenSource.IsCancellationRequested)
+                    {
+                        // Close cancelled the last receive thread; the new one gets a fresh token.
+                        _cancellationTokenSource.Dispose();
+                        _cancellationTokenSource = new CancellationTokenSource();
+                    }
 
                     var currentActivityId = Activity.Current;
                     _receiveThread = new Thread(() => ReveiveThreadMethod(_cancellationTokenSource.Token, currentActivityId))

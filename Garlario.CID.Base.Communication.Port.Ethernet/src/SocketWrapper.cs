@@ -19,7 +19,7 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet
         /// <summary>
         ///     The socket.
         /// </summary>
-        private readonly Socket _socket;
+        private Socket _socket;
 
         /// <summary>
         ///     The logging channel.
@@ -79,6 +79,14 @@ namespace Garlario.CID.Base.Communication.Port.Ethernet
                 // so it must be deployed beside the binary.
                 string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 this._certificate = X509CertificateLoader.LoadCertificateFromFile(Path.Combine(path, "MapBaseCertificate.cer"));
+            }
+
+            // A socket connects only once, so a reconnect closes the one used before and connects a
+            // new socket of the same kind.
+            if (this._sslStream != null)
+            {
+                this.Close();
+                this._socket = new Socket(this._socket.AddressFamily, this._socket.SocketType, this._socket.ProtocolType);
             }
 
             // The plain TCP connection must be open before the NetworkStream is created, because

@@ -91,6 +91,13 @@ public class EthernetTests : IClassFixture<TrustedInstrumentCertificate>
 
         port.Close();
         Assert.False(port.Online);
+
+        port.Open();
+        port.Send(frame);
+        Assert.True(instrument.ReceivedFrames.TryTake(out _, 10000));
+        instrument.Send(new byte[] { 8 });
+        Assert.True(observer.Data.TryTake(out data, 10000));
+        Assert.Equal(new byte[] { 8 }, data);
     }
 
     [Fact]
