@@ -96,7 +96,10 @@ public class EthernetTests : IClassFixture<TrustedInstrumentCertificate>
         port.Send(frame);
         Assert.True(instrument.ReceivedFrames.TryTake(out _, 10000));
         instrument.Send(new byte[] { 8 });
-        Assert.True(observer.Data.TryTake(out data, 10000));
+        // The first receive thread may have handed on the empty read that ended it.
+        while (observer.Data.TryTake(out data, 10000) && data.Length == 0)
+        {
+        }
         Assert.Equal(new byte[] { 8 }, data);
     }
 
